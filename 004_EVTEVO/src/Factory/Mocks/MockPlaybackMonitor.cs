@@ -1,0 +1,67 @@
+using EVTEVO.Controls;
+using EVTEVO.Playback;
+using System;
+
+namespace EVTEVO.Factory.Mocks
+{
+    public class MockPlaybackMonitor : IEvtevoCanMonitor
+    {
+        public MockPlaybackMonitor(string filename) 
+        { 
+            State = PlayerState.Playing;
+        }
+
+        public MockPlaybackMonitor(string filename, IEvtevoCanRender renderer) 
+        { 
+            State = PlayerState.Playing;
+        }
+        
+        public double PlaybackRate { get; }
+        
+        public PlayerState State { get; private set; }
+
+        public PlayerBalance Balance { get; set; }
+
+        public void Volume(int pChannel, int pLevel)
+        {
+            // Raises the event directly, so a call with no subscriber throws
+            // NullReferenceException.
+            VolumeChanged(this, null);
+        }
+
+        public void Volume(int pLevel)
+        {
+            VolumeChanged(this, null);
+        }
+
+        public void Mute(int pChannel, int pEnable)
+        {
+            VolumeChanged(this, null);
+        }
+
+        public void Mute(int pEnable)
+        {
+            VolumeChanged(this, null);
+        }
+
+        /// <summary>
+        /// Gain does nothing and raises no event.
+        /// </summary>
+        public void Gain(int pChannel, int pEnable)
+        {
+        }
+
+        public event EventHandler Ended;
+        public event EventHandler Error;
+        public event EventHandler Tick;
+        public event EventHandler VolumeChanged;
+
+        /// <summary>
+        /// Dispose raises Ended, so a subscriber must be attached before disposing.
+        /// </summary>
+        public void Dispose()
+        {
+            Ended(this, null);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using EVTEVO.Playback;
+using System;
+
+namespace EVTEVO.UniViewer
+{
+    /// <summary>
+    /// Does not derive from EventArgs, so it cannot be used with EventHandler of T.
+    /// </summary>
+    public class PlayerStateChangedEventArgs
+    {
+        public PlayerStateChangedEventArgs(PlayerState state)
+        {
+            State = state;
+        }
+        public PlayerState State { get; }
+    }
+
+    public class PlayerErrorEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Properties have no setter and no constructor assigns them, so they are always null.
+        /// </summary>
+        public string Message { get; }
+
+        public string Detail { get; }
+    }
+
+    public class MediaChangedEventArgs : EventArgs
+    {
+        public MediaChangedEventArgs(IEvtevoMedia media)
+        {
+            Media = media;
+        }
+
+        public IEvtevoMedia Media { get; }
+    }
+}

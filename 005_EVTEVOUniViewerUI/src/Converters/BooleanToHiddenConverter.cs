@@ -1,0 +1,22 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+
+namespace EVTEVO.UniViewer.UI.Converters
+{
+    public class BooleanToHiddenConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Only false hides while keeping layout space; null and true both show. Back: only
+            // Visible gives true.
+            return value != null && !(bool) value ? Visibility.Hidden : Visibility.Visible;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value != null && (Visibility) value == Visibility.Visible;
+        }
+    }
+}

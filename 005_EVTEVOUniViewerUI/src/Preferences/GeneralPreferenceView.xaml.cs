@@ -1,0 +1,26 @@
+using System.Windows.Input;
+
+namespace EVTEVO.UniViewer.UI.Preferences
+{
+    /// <summary>
+    /// Interaction logic for GeneralPreferenceView.xaml
+    /// </summary>
+    public partial class GeneralPreferenceView
+    {
+        public GeneralPreferenceView()
+		{
+			InitializeComponent();
+		}
+
+		//Adjusts the scroll speed for the mouse wheel
+		private void ScrollViewer_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
+		{
+			// Scrolls by the raw wheel delta, so one notch of 120 moves the view 120 pixels; a
+			// positive delta scrolls up.
+			if (sender != null)
+			{
+				(sender as System.Windows.Controls.ScrollViewer).ScrollToVerticalOffset((sender as System.Windows.Controls.ScrollViewer).VerticalOffset - e.Delta);
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace EVTEVO.StreamingAPI.MFormats
+{
+  /// <summary>
+  /// Has no members.
+  /// </summary>
+  internal class Loop
+  {
+  }
+}

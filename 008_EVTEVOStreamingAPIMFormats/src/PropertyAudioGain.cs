@@ -1,0 +1,65 @@
+namespace EVTEVO.StreamingAPI.MFormats
+{
+  using System;
+
+  /// <summary>
+  /// Builds the comma-separated per-channel "audio_gain" string in dB; channels never set stay 0,
+  /// meaning no change.
+  /// </summary>
+  internal class PropertyAudioGain
+  {
+    private readonly int _numberOfChannels;
+
+    private double[] ChannelGains { get; }
+
+    public PropertyAudioGain(int numberOfChannels)
+    {
+      _numberOfChannels = numberOfChannels;
+      ChannelGains = new double[numberOfChannels];
+    }
+
+    public override string ToString()
+    {
+      string gain = string.Empty;
+
+      for (int i = 0; i < _numberOfChannels; i++)
+      {
+        if (i == 0)
+        {
+          gain += $"{ChannelGains[i]}";
+          continue;
+        }
+        gain += $",{ChannelGains[i]}";
+      }
+
+      return gain;
+    }
+
+    public string SetGain(int channel, int volume)
+    {
+      int Boxin(int v)
+      {
+        // Volume is clamped to 1..100 so the log never sees zero. Example: 50 gives 20*ln(0.5) =
+        // -13.86; 1 gives -92.1.
+        v = v < 1 ? 1 : v;
+        v = v > 100 ? 100 : v;
+        return v;
+      }
+
+      double ToAttenuation(int v)
+      {
+        double d = v / 100d;
+        double a = 20d * Math.Log(d);
+        return a;
+      }
+
+      // Out-of-range channels are ignored, but the current string is still returned.
+      if (channel >= 0 && channel < _numberOfChannels)
+      {
+        ChannelGains[channel] = ToAttenuation(Boxin(volume));
+      }
+
+      return ToString();
+    }
+  }
+}

@@ -1,0 +1,10 @@
+namespace EVTEVO.StreamingAPI.Graph
+{
+    /// <summary>
+    /// Picks an input by name; the bool reports the result.
+    /// </summary>
+    public interface ISwitchByName
+    {
+        bool SwitchTo(string name);
+    }
+}
