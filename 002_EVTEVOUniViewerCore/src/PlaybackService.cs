@@ -36,9 +36,9 @@ namespace EVTEVO.UniViewer.Core
         public event EventHandler<MediaChangedEventArgs> MediaChanged;
 
         /// <summary>
-        /// State is None whenever no player is loaded.
+        /// State is Unknown whenever no player is loaded.
         /// </summary>
-        public PlayerState CurrentPlayerState => _player == null ? PlayerState.None : _player.State;
+        public PlayerState CurrentPlayerState => _player == null ? PlayerState.Unknown : _player.State;
         public IEvtevoD3DRenderable EvtevoRenderer => _player as IEvtevoD3DRenderable;
         public SessionType CurrentSessionType { get; set; }
         public double Marker
@@ -385,7 +385,7 @@ namespace EVTEVO.UniViewer.Core
 
         public Task<IEnumerable<string>> QueryAudioOutputDevices()
         {
-            return _playbackSystem.Audio.DiscoverAudioDevicesAsync(override_SAPI_OutputMode: true);
+            return _playbackSystem.Audio.DiscoverAudioDevicesAsync(rediscover: true);
         }
 
     }

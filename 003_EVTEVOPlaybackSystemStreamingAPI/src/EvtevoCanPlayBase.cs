@@ -71,8 +71,8 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
             // Only Play, Pause and Error have matching events; other states change State quietly.
             switch (state)
             {
-                case PlayerState.Play: OnPlaying(); break;
-                case PlayerState.Pause: OnPaused(); break;
+                case PlayerState.Playing: OnPlaying(); break;
+                case PlayerState.Paused: OnPaused(); break;
                 case PlayerState.Error: OnError(); break;
             }
         }

@@ -21,7 +21,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
             builder.AddSpeedControlFilter("SpeedControl");
             // When the named audio device cannot be opened, the preview filter mutes instead of
             // failing.
-            builder.AddPreviewWpfFilter("PlayerPreview", /*insertAudioResampler*/ true, deviceName: audioDeviceName, /*muteOnFailure*/true);
+            builder.AddPreviewWpfFilter("PlayerPreview", /*insertAudioResampler*/ true, audioDevice: audioDeviceName, /*muteOnFailure*/true);
         }
 
         private static void ConnectFilters(IBuildChannels builder)

@@ -20,7 +20,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         {
             builder.AddVideoSwitcherFilter("PlayerSwitcher", /* Pin# */ 0);
             // When the audio device cannot be opened, the preview is muted.
-            builder.AddPreviewWpfFilter("PlayerPreview", /*insertAudioResampler*/ true, deviceName: audioDeviceName, /*muteOnFailure*/true);
+            builder.AddPreviewWpfFilter("PlayerPreview", /*insertAudioResampler*/ true, audioDevice: audioDeviceName, /*muteOnFailure*/true);
         }
 
         private static void ConnectFilters(IBuildChannels builder)

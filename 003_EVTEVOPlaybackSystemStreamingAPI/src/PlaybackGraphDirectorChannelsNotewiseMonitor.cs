@@ -21,7 +21,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
             builder.AddVideoSwitcherFilter("PlayerSwitcher", /* Pin# */ 0);
             // The preview is named "MonitorPreview", so lookups by name must use that name, not
             // "PlayerPreview".
-            builder.AddPreviewWpfFilter("MonitorPreview", /*insertAudioResampler*/ true, deviceName: audioDeviceName, /*muteOnFailure*/true);
+            builder.AddPreviewWpfFilter("MonitorPreview", /*insertAudioResampler*/ true, audioDevice: audioDeviceName, /*muteOnFailure*/true);
         }
 
         private static void ConnectFilters(IBuildChannels builder)

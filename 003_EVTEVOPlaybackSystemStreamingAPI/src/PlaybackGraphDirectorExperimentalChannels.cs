@@ -19,7 +19,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
             builder.AddVideoSwitcherFilter("PlayerSwitcher", /* Pin# */ 0);
             builder.AddExperimental("PlayerExperimental");
             // When the device cannot be opened, the preview is muted instead.
-            builder.AddPreviewWpfFilter("PlayerPreview", /*insertAudioResampler*/ true, deviceName: audioDeviceName, /*muteOnFailure*/true);
+            builder.AddPreviewWpfFilter("PlayerPreview", /*insertAudioResampler*/ true, audioDevice: audioDeviceName, /*muteOnFailure*/true);
         }
 
         private static void ConnectFilters(IBuildChannels builder)

@@ -10,7 +10,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         public static void BuildSources(IBuildSources builder, string sourcefile)
         {
             builder
-                .AddInputFileReader("PlayerFileReader", sourcefile, AudioChannelsMix.CHANNELS_EVTEVO, false)
+                .AddInputFileReader("PlayerFileReader", sourcefile, AudioChannelsMix.DiscreteOnly, false)
             ;
         }
 

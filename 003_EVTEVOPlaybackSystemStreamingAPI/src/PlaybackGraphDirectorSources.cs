@@ -12,7 +12,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         {
             // The same reader name and channel mix are used by the markin/markout source.
             builder
-                .AddInputFileReader("PlayerFileReader", filename, AudioChannelsMix.CHANNELS_EVTEVO, false);
+                .AddInputFileReader("PlayerFileReader", filename, AudioChannelsMix.DiscreteOnly, false);
         }
     }
 }

@@ -17,7 +17,9 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
       // ConfigureAwait(true) keeps SetupPreview on the caller's context, which matters when the
       // renderer is WPF-bound.
       var controls = PlaybackGraphFacade.Create(await CreateGraphAsync(engine, filename, audiodevice).ConfigureAwait(true));
-      controls.SetupPreview(renderer.SetBackBuffer, renderer.InvalidateVideoImage);
+      // Without a renderer (the interface's default) the graph runs with sound only.
+      if (renderer != null)
+        controls.SetupPreview(renderer.SetBackBuffer, renderer.InvalidateVideoImage);
       return controls;
     }
     public static async Task<PlaybackGraphFacade> BuildGraphAsync(IConfigureGraph engine, string filename, string audiodevice, IntPtr handle)

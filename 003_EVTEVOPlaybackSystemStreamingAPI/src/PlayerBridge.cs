@@ -64,7 +64,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
           State = (EVTEVO.Playback.PlayerState.Error);
           break;
         case LocalPlayerState.Initializing:
-          State = (EVTEVO.Playback.PlayerState.Initializing);
+          State = (EVTEVO.Playback.PlayerState.Initialize);
           break;
       }
     }

@@ -13,7 +13,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
     /// Keep track of graph volume as it might get
     /// recreated due to video quality adjustments.
     /// </summary>
-    class PlayerGlobalVolume
+    partial class PlayerGlobalVolume
     {
         /// <summary>
         /// Volume is kept in the range 0 to 100 inclusive; values outside it are clamped, never
@@ -21,8 +21,6 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         /// </summary>
         const int MIN_VOLUME = 0;
         const int MAX_VOLUME = 100;
-
-        Action<Int32> FnSetVolume { get; set; }
 
         Int32 Volume { 
             get { return _volume; }
@@ -38,27 +36,12 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         /// </summary>
         Int32 _volume = MAX_VOLUME;
 
-        public PlayerGlobalVolume()
-        {
-            // A no-op setter lets SetVolume be called while no graph exists; the value is still
-            // remembered.
-            FnSetVolume = NullSetVolume;
-        }
-
-        void NullSetVolume( Int32 volume ) { }
-
         public void NewGraph( Action<Int32> fnSetVolume )
         {
             FnSetVolume = fnSetVolume;
             // A new graph is given the stored volume at once, so a rebuilt graph keeps the level
             // the user chose.
             FnSetVolume( Volume );
-        }
-
-        public void GraphDisposed()
-        {
-            // After disposal, volume changes are only stored and are applied to the next graph.
-            FnSetVolume = NullSetVolume;
         }
 
         public void SetVolume( Int32 volume )

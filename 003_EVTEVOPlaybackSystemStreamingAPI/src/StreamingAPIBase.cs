@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using EVTEVO.Controls;
 using EVTEVO.Playback;
-using EVTEVO.PlaybackSystem.Controls;
 using EVTEVO.PlaybackSystem.StreamingAPI.NotImplemented;
 using EVTEVO.Recording;
 using EVTEVO.UniViewer;

@@ -17,7 +17,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
     /// Forwards graph end-of-media, audio levels and state machine errors to the player interfaces,
     /// and removes all subscriptions on Dispose.
     /// </summary>
-    class UniViewerPlayablePlayerEvents : IEvtevoPlayerEvents, IEvtevoAudioLevels
+    class UniViewerPlayablePlayerEvents : IEvtevoPlayerEvents, IEvtevoAudioLevels, IDisposable
     {
         Action UnregisterEvents { get; }
         IPlaybackStateMachine StateMachine { get; }

@@ -10,7 +10,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
     /// Maps state machine states to PlayerState and raises PlayerStateChanged only when the mapped
     /// value actually changes.
     /// </summary>
-    class UniViewerPlayablePlayerState : IEvtevoPlayerState
+    class UniViewerPlayablePlayerState : IEvtevoPlayerState, IDisposable
     {
         Action UnregisterFromStateMachine { get; }
 
@@ -69,7 +69,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
                 case LocalPlayerState.Paused: State = PlayerState.Paused; break;
                 case LocalPlayerState.Playing: State = PlayerState.Playing; break;
                 case LocalPlayerState.Error: State = PlayerState.Error; break;
-                case LocalPlayerState.Initializing: State = PlayerState.Initializing; break;
+                case LocalPlayerState.Initializing: State = PlayerState.Initialize; break;
                 // Combined or other states map to Busy only when the Busy flag is set. Otherwise
                 // the previous state is kept.
                 default: if( args.State.HasFlag( LocalPlayerState.Busy ) ) 

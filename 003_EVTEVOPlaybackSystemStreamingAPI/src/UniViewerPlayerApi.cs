@@ -9,7 +9,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
 	/// as defaults.
 	/// </summary>
 	internal class UniViewerPlayerAPI
-		: IUniViewerPlayerAPI
+		: IUniViewerPlayerAPI, IEvtevoMediaMarkinMarkout
 	{
 		private IEvtevoPlayerState PlayerState { get; }
 		private IEvtevoCanStart CanPlay { get; }

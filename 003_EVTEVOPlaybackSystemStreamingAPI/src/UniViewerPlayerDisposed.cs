@@ -7,7 +7,7 @@ using EVTEVO.UniViewer;
 
 namespace EVTEVO.PlaybackSystem.StreamingAPI
 {
-    internal class UniViewerPlayerDisposed : IUniViewerPlayerAPI
+    internal class UniViewerPlayerDisposed : IUniViewerPlayerSessionAPI
     {
         private string ObjectName { get; }
 

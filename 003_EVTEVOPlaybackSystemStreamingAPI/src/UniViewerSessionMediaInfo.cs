@@ -147,10 +147,10 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
 	{
         private UniViewerSessionMediaInfo Info { get; }
         public UniViewerSessionMediaVideoInfo(UniViewerSessionMediaInfo info){Info = info;}
-        public (int Width, int Height) Dimensions => 
+        public (int width, int height) Dimensions => 
 			(Info.GetInt("video.width"), Info.GetInt("video.height"));
 
-		public (int W, int H) AspectRatio => GetAspectRatio();
+		public (int width, int height) AspectRatio => GetAspectRatio();
 		/// <summary>
 		/// Expects "W:H", for example "16:9" gives (16, 9); null or any other number of parts gives
 		/// (0, 0), and a part that does not parse becomes 0.
@@ -172,8 +172,8 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
 		public override string ToString()
 		{
 			return "Video Info:\n" +
-				$"\tDimensions:   {Dimensions.Width}x{Dimensions.Height}\n" +
-				$"\tAspect ratio: {AspectRatio.W}x{AspectRatio.H}\n" +
+				$"\tDimensions:   {Dimensions.width}x{Dimensions.height}\n" +
+				$"\tAspect ratio: {AspectRatio.width}x{AspectRatio.height}\n" +
 				$"\tBitrate:      {Bitrate}\n" +
 				$"\tFrame rate:   {Framerate}\n";
 		}

@@ -119,7 +119,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         }
         private static string FilenameFrom(string src, string folder, DateTime dt)
         {
-            return folder + "\\" + FilenameFrom(dt) + Path.GetExtension(src);
+            return Path.Combine(folder, FilenameFrom(dt) + Path.GetExtension(src));
         }
 
         private string FilenameFrom(double markin, string sourceFilename, string destinationFolder)
@@ -127,7 +127,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
             var media = Session.MediaFromMarker(markin);
             var seconds = Session.MediaSecondsFromMarker(markin);
             var tail = FilenameFrom(media.StartTime.AddSeconds(seconds));
-            return destinationFolder + "\\" + tail + Path.GetExtension(sourceFilename);
+            return Path.Combine(destinationFolder, tail + Path.GetExtension(sourceFilename));
         }
 
         private async Task<string> TransformFirstFile(string src, string folder, double markin, double markout)
@@ -698,7 +698,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         {
             var state = Player.State;
             Log.LogInformation($"DragAsync:\n\rCurrent state: {state}\n\tPosition: {position}");
-            if (state == PlayerState.Running)
+            if (state == PlayerState.Playing)
             {
                 await ReadyStartAsync(position).ConfigureAwait(true);
                 return;

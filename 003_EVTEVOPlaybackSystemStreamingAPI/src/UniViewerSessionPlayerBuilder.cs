@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using EVTEVO.Playback;
 using EVTEVO.StreamingAPI.Graph;
 
@@ -51,6 +52,24 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         private IDisposable CreateDisposer(IEnumerable<IDisposable> disposables)
         {
             return new UniViewerPlayableDispose(disposables, StateMachine.SetState);
+        }
+
+        /// <summary>
+        /// The session player builds one file player per media item through FnCreateGraph; media
+        /// details come from the engine and segments are written with fnSaveSegment. Disposing
+        /// the wrapper disposes the session player and puts the state machine into Disposed.
+        /// </summary>
+        public IUniViewerPlayerSessionAPI RealizePlayer(Func<string, string, double, double, Task<bool>> fnSaveSegment)
+        {
+            var player = new UniViewerSessionPlayer(
+                Session,
+                StateMachine,
+                FnCreateGraph,
+                ((IMediaServices)Engine).GetMediaInfo,
+                fnSaveSegment,
+                CreateDisposer(new IDisposable[0]));
+
+            return new UniViewerSessionPlayerDisposable(nameof(UniViewerSessionPlayer), player);
         }
     }
 }

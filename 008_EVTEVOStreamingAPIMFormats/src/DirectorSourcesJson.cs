@@ -91,9 +91,9 @@ namespace EVTEVO.StreamingAPI.MFormats
         {
             var p = new ValidateParameters("BuildInputCamera", json.Parameters);
 
-            // Native resolution hands the name and format straight to the builder; any other
+            // An undefined (native) resolution hands the name and format straight to the builder; any other
             // resolution builds a scaled device first.
-            if (p.ScaledResolution() == VideoResolution.Native)
+            if (p.ScaledResolution() == VideoResolution.Undefined)
             {
                 _builder.AddInputCamera(json.Name, p.DeviceName(), p.Format());
             }
@@ -110,7 +110,7 @@ namespace EVTEVO.StreamingAPI.MFormats
         {
             var map = new DictionaryHelper(json.Parameters);
             // Missing keys fall back to an empty filename, stereo mix and no fast transcode.
-            _builder.AddInputFileReader(json.Name, map.GetString("Filename", ""), map.GetMix("Mix", AudioChannelsMix.Stereo), map.GetBool("FastTranscode", false));
+            _builder.AddInputFileReader(json.Name, map.GetString("Filename", ""), map.GetMix("Mix", AudioChannelsMix.StereoOnly), map.GetBool("FastTranscode", false));
         }
 
         private void BuildInputWebRtc(JsonInput json)

@@ -220,7 +220,7 @@ namespace EVTEVO.StreamingAPI.MFormats
                 return;
             _isDisposed = true;
             TeardownMFLive();
-            Marshal.ReleaseComObject(AudioSource);
+            if (Marshal.IsComObject(AudioSource)) Marshal.ReleaseComObject(AudioSource);
             AudioSource = null;
         }
         #endregion IDisposable

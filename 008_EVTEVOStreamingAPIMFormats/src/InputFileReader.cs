@@ -151,7 +151,7 @@ namespace EVTEVO.StreamingAPI.MFormats
             M_AV_PROPS avProps = default;
             _mfReader.SourceAVPropsGet(ref avProps);
             NumberOfChannels = avProps.audProps.nChannels;
-            _fnLevelsArgs = InputAudioLevelsEventArgs.CreateFn(NumberOfChannels);
+            _fnLevelsArgs = InputAudioLevelsEventArgs.CreateFn(NumberOfChannels, Mix == AudioChannelsMix.StereoPlusDiscrete);
 
             // Setup the mutes and gains
             AudioMutes = AudioMutes ?? new PropertyAudioMutes(NumberOfChannels, IsStereoTrackInserted, Mix);
@@ -171,7 +171,7 @@ namespace EVTEVO.StreamingAPI.MFormats
             if (_mfReader != null)
             {
                 _mfReader.ReaderClose();
-                Marshal.ReleaseComObject(_mfReader);
+                if (Marshal.IsComObject(_mfReader)) Marshal.ReleaseComObject(_mfReader);
                 _mfReader = null;
             }
         }
@@ -449,7 +449,7 @@ namespace EVTEVO.StreamingAPI.MFormats
             if (_mfReader != null)
             {
                 _mfReader.ReaderClose();
-                Marshal.ReleaseComObject(_mfReader);
+                if (Marshal.IsComObject(_mfReader)) Marshal.ReleaseComObject(_mfReader);
                 _mfReader = null;
             }
         }

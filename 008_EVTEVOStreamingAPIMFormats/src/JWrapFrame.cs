@@ -41,7 +41,7 @@ namespace EVTEVO.StreamingAPI.MFormats
 
             if (_frame != null)
             {
-                Marshal.ReleaseComObject(_frame);
+                if (Marshal.IsComObject(_frame)) Marshal.ReleaseComObject(_frame);
                 _frame = null;
             }
         }

@@ -127,7 +127,7 @@ namespace EVTEVO.StreamingAPI.MFormats
             // closed after release.
             Live.MFClose();
 
-            Marshal.ReleaseComObject(Live);
+            if (Marshal.IsComObject(Live)) Marshal.ReleaseComObject(Live);
         }
 
         private void ThrowIfDisposed()

@@ -34,7 +34,7 @@ namespace EVTEVO.StreamingAPI.MFormats
             if (_mfLive != null)
             {
                 _mfLive.MFClose();
-                Marshal.ReleaseComObject(_mfLive);
+                if (Marshal.IsComObject(_mfLive)) Marshal.ReleaseComObject(_mfLive);
                 _mfLive = null;
             }
         }

@@ -88,7 +88,7 @@ namespace EVTEVO.StreamingAPI.MFormats
       _isDisposed = true;
 
       Reader.ReaderClose();
-      System.Runtime.InteropServices.Marshal.ReleaseComObject(Reader);
+      if (System.Runtime.InteropServices.Marshal.IsComObject(Reader)) System.Runtime.InteropServices.Marshal.ReleaseComObject(Reader);
     }
 
     private void ThrowIfDisposed()
@@ -190,7 +190,8 @@ namespace EVTEVO.StreamingAPI.MFormats
 
     private int GetNumberOfChannels()
     {
-      Reader.SourceAVPropsGet(out var metadata);
+      var metadata = new MFORMATSLib.M_AV_PROPS();
+      Reader.SourceAVPropsGet(ref metadata);
 
       return metadata.audProps.nChannels;
     }

@@ -30,22 +30,22 @@ namespace EVTEVO.StreamingAPI.MFormats
     {
       // An inserted stereo pair is passed through as channels 0 and 1, and per-channel mutes are
       // not applied.
-      if (_mix == AudioChannelsMix.Downmix && _isStereoTrackInserted)
+      if (_mix == AudioChannelsMix.StereoOnly && _isStereoTrackInserted)
       {
         return OutputStereoTracksOnly();
       }
 
-      if (_mix == AudioChannelsMix.Downmix)
+      if (_mix == AudioChannelsMix.StereoOnly)
       {
         return DownmixToStereo();
       }
 
-      if (_mix == AudioChannelsMix.Mixer)
+      if (_mix == AudioChannelsMix.DiscreteOnly)
       {
         return DiscreteChannels();
       }
 
-      if (_mix == AudioChannelsMix.All)
+      if (_mix == AudioChannelsMix.StereoPlusDiscrete)
       {
         return StereoPlusDiscrete();
       }

@@ -48,7 +48,7 @@ namespace EVTEVO.StreamingAPI.MFormats
     /// </summary>
     bool IFilterSinkConnectable.ConnectTo(IFilterConnectable source)
     {
-      return source.AddSink(this);
+      return source.AddSink((IFrameSinkable)this);
     }
 
     bool IFilterFindable.IsThisYou(string id)

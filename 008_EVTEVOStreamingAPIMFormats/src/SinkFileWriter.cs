@@ -26,7 +26,7 @@ namespace EVTEVO.StreamingAPI.MFormats
         bool IFilterSinkConnectable.ConnectTo(IFilterConnectable source)
         {
             ThrowIfDisposed();
-            return source.AddSink(this);
+            return source.AddSink((IFrameSinkable)this);
         }
 
         bool IFilterFindable.IsThisYou(string id)

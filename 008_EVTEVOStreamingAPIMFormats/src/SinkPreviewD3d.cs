@@ -56,7 +56,7 @@ namespace EVTEVO.StreamingAPI.MFormats
             {
                 // The event object's COM reference is always released, even when the event is not
                 // a frame event or a callback throws.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pEventObject);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(pEventObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(pEventObject);
             }
         }
 

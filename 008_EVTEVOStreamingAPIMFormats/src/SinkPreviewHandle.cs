@@ -23,7 +23,7 @@ namespace EVTEVO.StreamingAPI.MFormats
         bool IFilterSinkConnectable.ConnectTo(IFilterConnectable source)
         {
             ThrowIfDisposed();
-            return source.AddSink(this);
+            return source.AddSink((IFrameSinkable)this);
         }
 
         public void ProcessFrame(ICoreFrame frame)

@@ -42,7 +42,7 @@ namespace EVTEVO.StreamingAPI.MFormats
 
         bool IFilterSinkConnectable.ConnectTo(IFilterConnectable source)
         {
-            return source.AddSink(this);
+            return source.AddSink((IFrameSinkable)this);
         }
 
         bool IFilterFindable.IsThisYou(string id)
@@ -91,7 +91,7 @@ namespace EVTEVO.StreamingAPI.MFormats
 
             // The COM object is released without a Logout here; StopAsync is the only place that
             // logs out.
-            Marshal.ReleaseComObject(_webRtc);
+            if (Marshal.IsComObject(_webRtc)) Marshal.ReleaseComObject(_webRtc);
             _webRtc = null;
         }
     }

@@ -34,7 +34,7 @@ namespace EVTEVO.StreamingAPI.MFormats
 
         bool IFilterSinkConnectable.ConnectTo(IFilterConnectable source)
         {
-            return source.AddSink(this);
+            return source.AddSink((IFrameSinkable)this);
         }
 
         public Task StartAsync()

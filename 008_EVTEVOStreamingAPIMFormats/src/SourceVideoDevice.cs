@@ -157,19 +157,19 @@ namespace EVTEVO.StreamingAPI.MFormats
         /// </summary>
         public static Dictionary<VideoResolution, VideoResolutionDetails> VideoResolutionMap = new Dictionary<VideoResolution, VideoResolutionDetails>
         {
-            { VideoResolution._2160p, new VideoResolutionDetails(3840, 2160, 16,  9, 30) },
-            { VideoResolution._1440p, new VideoResolutionDetails(2560, 1440, 16,  9, 30) },
-            { VideoResolution._1080p, new VideoResolutionDetails(1920, 1080, 16,  9, 30) },
-            { VideoResolution._720p,  new VideoResolutionDetails(1280,  720, 16,  9, 30) },
-            { VideoResolution._540p,  new VideoResolutionDetails( 960,  540, 16,  9, 30) },
-            { VideoResolution._360p,  new VideoResolutionDetails( 640,  360, 16,  9, 30) },
-            { VideoResolution._480p,  new VideoResolutionDetails( 640,  480,  4,  3, 30) },
-            { VideoResolution._360pX,  new VideoResolutionDetails( 480,  360,  4,  3, 30) },
-            { VideoResolution._240p,  new VideoResolutionDetails( 320,  240,  4,  3, 30) },
+            { VideoResolution.HD2160, new VideoResolutionDetails(3840, 2160, 16,  9, 30) },
+            { VideoResolution.HD1440, new VideoResolutionDetails(2560, 1440, 16,  9, 30) },
+            { VideoResolution.HD1080, new VideoResolutionDetails(1920, 1080, 16,  9, 30) },
+            { VideoResolution.HD720,  new VideoResolutionDetails(1280,  720, 16,  9, 30) },
+            { VideoResolution.HD540,  new VideoResolutionDetails( 960,  540, 16,  9, 30) },
+            { VideoResolution.HD360,  new VideoResolutionDetails( 640,  360, 16,  9, 30) },
+            { VideoResolution.SD480,  new VideoResolutionDetails( 640,  480,  4,  3, 30) },
+            { VideoResolution.SD360,  new VideoResolutionDetails( 480,  360,  4,  3, 30) },
+            { VideoResolution.SD240,  new VideoResolutionDetails( 320,  240,  4,  3, 30) },
         };
 
         /// <summary>
-        /// Throws for any resolution with no map entry, Default included.
+        /// Throws for any resolution with no map entry, Undefined included.
         /// </summary>
         public VideoResolutionDetails SelectedScaledResolution
         {
@@ -199,7 +199,7 @@ namespace EVTEVO.StreamingAPI.MFormats
         private SourceVideoProperties DetermineVideoProperties()
         {
             // Throws KeyNotFoundException when the scaled resolution has no discovery list, for
-            // example Default.
+            // example Undefined.
             foreach (var res in DiscoveryMap[ScaledResolution])
             {
                 VideoResolutionDetails details = VideoResolutionMap[res];
@@ -222,7 +222,7 @@ namespace EVTEVO.StreamingAPI.MFormats
         {
             get
             {
-                if (ScaledResolution == VideoResolution.Default)
+                if (ScaledResolution == VideoResolution.Undefined)
                 {
                     return false;
                 }
@@ -286,50 +286,50 @@ namespace EVTEVO.StreamingAPI.MFormats
         /// </summary>
         static Dictionary<VideoResolution, List<VideoResolution>> DiscoveryMap = new Dictionary<VideoResolution, List<VideoResolution>>
         {
-            { VideoResolution._2160p, new List<VideoResolution> {
-                    VideoResolution._2160p,
+            { VideoResolution.HD2160, new List<VideoResolution> {
+                    VideoResolution.HD2160,
                 } },
-            { VideoResolution._1440p, new List<VideoResolution> {
-                    VideoResolution._1440p,
-                    VideoResolution._2160p,
+            { VideoResolution.HD1440, new List<VideoResolution> {
+                    VideoResolution.HD1440,
+                    VideoResolution.HD2160,
                 } },
-            { VideoResolution._1080p, new List<VideoResolution>  {
-                    VideoResolution._1080p,
-                    VideoResolution._1440p,
-                    VideoResolution._2160p,
+            { VideoResolution.HD1080, new List<VideoResolution>  {
+                    VideoResolution.HD1080,
+                    VideoResolution.HD1440,
+                    VideoResolution.HD2160,
                 } },
-            { VideoResolution._720p,  new List<VideoResolution> {
-                    VideoResolution._720p,
-                    VideoResolution._1080p,
-                    VideoResolution._1440p,
-                    VideoResolution._2160p,
+            { VideoResolution.HD720,  new List<VideoResolution> {
+                    VideoResolution.HD720,
+                    VideoResolution.HD1080,
+                    VideoResolution.HD1440,
+                    VideoResolution.HD2160,
                 } },
-            { VideoResolution._540p,  new List<VideoResolution>{
-                    VideoResolution._540p,
-                    VideoResolution._720p,
-                    VideoResolution._1080p,
-                    VideoResolution._1440p,
-                    VideoResolution._2160p,
+            { VideoResolution.HD540,  new List<VideoResolution>{
+                    VideoResolution.HD540,
+                    VideoResolution.HD720,
+                    VideoResolution.HD1080,
+                    VideoResolution.HD1440,
+                    VideoResolution.HD2160,
                 } },
-            { VideoResolution._360p,  new List<VideoResolution>{
-                    VideoResolution._360p,
-                    VideoResolution._540p,
-                    VideoResolution._720p,
-                    VideoResolution._1080p,
-                    VideoResolution._1440p,
-                    VideoResolution._2160p,
+            { VideoResolution.HD360,  new List<VideoResolution>{
+                    VideoResolution.HD360,
+                    VideoResolution.HD540,
+                    VideoResolution.HD720,
+                    VideoResolution.HD1080,
+                    VideoResolution.HD1440,
+                    VideoResolution.HD2160,
                 } },
-            { VideoResolution._480p,  new List<VideoResolution>{
-                    VideoResolution._480p,
+            { VideoResolution.SD480,  new List<VideoResolution>{
+                    VideoResolution.SD480,
                 } },
-            { VideoResolution._360pX,  new List<VideoResolution>{
-                    VideoResolution._360pX,
-                    VideoResolution._480p,
+            { VideoResolution.SD360,  new List<VideoResolution>{
+                    VideoResolution.SD360,
+                    VideoResolution.SD480,
                 } },
-            { VideoResolution._240p,  new List<VideoResolution>{
-                    VideoResolution._240p,
-                    VideoResolution._360pX,
-                    VideoResolution._480p,
+            { VideoResolution.SD240,  new List<VideoResolution>{
+                    VideoResolution.SD240,
+                    VideoResolution.SD360,
+                    VideoResolution.SD480,
                 } },
         };
     }

@@ -43,19 +43,19 @@ namespace EVTEVO.StreamingAPI.MFormats
             switch((int)fccType)
             {
                 case (int)FourCC.MJPG:
-                    return VideoCoding.MJPEG;
+                    return VideoCoding.MJPG;
                 case 844715353:
                     return VideoCoding.YUY2;
                 case 1498831189:
                     return VideoCoding.Unknown;
                 case 1129923656:
-                    return VideoCoding.YV12;
+                    return VideoCoding.HDYC;
                 case 808596553:
                     return VideoCoding.H264;
                 case -466162819:
-                    return VideoCoding.V3;
+                    return VideoCoding.RGB24;
                 case -466162818:
-                    return VideoCoding.V2;
+                    return VideoCoding.RGB32;
                 default:
                     return VideoCoding.Unknown;
             }

@@ -167,19 +167,19 @@ namespace EVTEVO.StreamingAPI.MFormats
         /// <summary>
         /// Any value other than "true", in any case, reads as false.
         /// </summary>
-        public bool IsMaster(bool defaultValue)
+        public bool IsMaster(bool defaultValue = false)
         {
             string value = OptionalParameter("IsMaster", defaultValue.ToString());
             return value.ToLower().Equals("true");
         }
 
-        public bool InsertDownmix(bool defaultValue)
+        public bool InsertDownmix(bool defaultValue = false)
         {
             string value = OptionalParameter("InsertDownmix", defaultValue.ToString());
             return value.ToLower().Equals("true");
         }
 
-        public bool EnableAudio(bool defaultValue)
+        public bool EnableAudio(bool defaultValue = false)
         {
             string value = OptionalParameter("EnableAudio", defaultValue.ToString());
             return value.ToLower().Equals("true");
@@ -197,12 +197,12 @@ namespace EVTEVO.StreamingAPI.MFormats
 
         public VideoResolution ScaledResolution()
         {
-            var value = OptionalParameter("ScaledResolution", VideoResolution.Default.ToString());
+            var value = OptionalParameter("ScaledResolution", VideoResolution.Undefined.ToString());
             // Parsing is case-sensitive and throws on unknown names.
             return (VideoResolution)Enum.Parse(typeof(VideoResolution), value);
         }
 
-        public string AudioDevice(string defaultName)
+        public string AudioDevice(string defaultName = "")
         {
             return OptionalParameter("AudioDevice", defaultName);
         }
@@ -255,19 +255,19 @@ namespace EVTEVO.StreamingAPI.MFormats
             return result;
         }
 
-        public bool Playable(bool defaultValue)
+        public bool Playable(bool defaultValue = false)
         {
             string value = OptionalParameter("Playable", defaultValue.ToString());
             return value.ToLower().Equals("true");
         }
 
-        public bool FastTranscode(bool defaultValue)
+        public bool FastTranscode(bool defaultValue = false)
         {
             string value = OptionalParameter("FastTranscode", defaultValue.ToString());
             return value.ToLower().Equals("true");
         }
 
-        public int DefaultSwitchIndex(int defaultValue)
+        public int DefaultSwitchIndex(int defaultValue = 0)
         {
             _parameters.TryGetValue("DefaultIndex", out string value);
             // Index range is 0 to 31.

@@ -137,14 +137,13 @@ namespace EVTEVO.WpfControls.AudioBar.Core
                         _ignoreLevels = false;
 
                         break;
-                    case SysRecordStatus.UserPaused:
-                    case SysRecordStatus.MetadataPause:
+                    case SysRecordStatus.Paused:
                     case SysRecordStatus.Error:
                         _ignoreLevels = true;
                         _engine.HandlePause();
                         // All pause-like states are stored as one value so the next Recording is
                         // seen as a resume.
-                        _lastStatus = SysRecordStatus.MetadataPause;
+                        _lastStatus = SysRecordStatus.Paused;
                         // Closes the open segment; its start is reset only when Recording arrives,
                         // so the paused time is not counted.
                         _segmentDurations.Add(GetCurrentSegmentDuration());

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EVTEVO.Playback;
-using EVTEVO.WpfControls.AudioBar.Contracts;
 using EVTEVO.WpfControls.AudioBar.Models;
 
 namespace EVTEVO.WpfControls.AudioBar.Core

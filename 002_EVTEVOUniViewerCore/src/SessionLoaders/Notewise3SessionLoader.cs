@@ -66,7 +66,7 @@ namespace EVTEVO.UniViewer.Core.SessionLoaders
 				throw new FileTypeNotSupportedException();
 
 			return mediaFiles
-				.Where(mf => mf.Extension == fileExtension)
+				.Where(mf => string.Equals(mf.Extension, fileExtension, StringComparison.OrdinalIgnoreCase))
 				.Select(x => CreateEvtevoMedia(x, fileExtension, sessionMediaEntities))
 				.ToArray();
 		}
@@ -119,8 +119,7 @@ namespace EVTEVO.UniViewer.Core.SessionLoaders
 			//it is whatever the local timezone is and do the math. Rather than change to a UTC datetime no set time
 			//which is the intention of this code base and would require a refacting of the underlying audio playback library
 			//          this was less work but is a bit of a hack so proceed with caution!
-			extractedDate = extractedDate.AddHours(12);
-			return extractedDate.AddHours(12 + tzAdjustment);
+			return extractedDate.AddHours(tzAdjustment);
 		}
 
 

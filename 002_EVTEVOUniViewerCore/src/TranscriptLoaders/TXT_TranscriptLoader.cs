@@ -17,9 +17,8 @@ namespace EVTEVO.UniViewer.Core.TranscriptLoaders
         /// </summary>
         private TimeSpan ToTimeSpan(String str, String path)
         {
-            // int.Parse throws FormatException on a non-numeric part before the count check can
-            // run.
-            List<int> pieces = str.Split(':').Select(x => int.Parse(x)).ToList();
+            // A non-numeric part is reported as a parse error of the file, like a wrong count.
+            List<int> pieces = str.Split(':').Select(x => int.TryParse(x, out var n) ? n : throw new TranscriptParsingException(path)).ToList();
             if (pieces.Count() != 4)
                 throw new TranscriptParsingException(path);
             return new TimeSpan(0, pieces[0], pieces[1], pieces[2], pieces[3]);

@@ -17,7 +17,7 @@ namespace EVTEVO.UniViewer.Core.TranscriptLoaders
         /// </summary>
         private TimeSpan ToTimeSpan(String str, String path)
         {
-            var pieces = str.Split(':', ',', '.').Select(ab => int.Parse(ab)).ToList();
+            var pieces = str.Split(':', ',', '.').Select(ab => int.TryParse(ab, out var n) ? n : throw new TranscriptParsingException(path)).ToList();
             if (pieces.Count() != 4)
                 throw new TranscriptParsingException(path);
             return new TimeSpan(0, pieces[0], pieces[1], pieces[2], pieces[3]);

@@ -11,6 +11,7 @@ namespace EVTEVO.UniViewer.Core.Utilities
         Continuing,
         Paused,
         Cancelled,
-        Completed
+        Completed,
+        Faulted
     }
 }

@@ -33,6 +33,58 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI.NotImplemented
 	}
 
 
+	class EvtevoCanStart : IEvtevoCanStart
+	{
+		public Task StartAsync()
+		{
+			throw new NotImplementedException();
+		}
+
+		public Task StopAsync()
+		{
+			throw new NotImplementedException();
+		}
+	}
+
+	class EvtevoCanPause : IEvtevoCanPause
+	{
+		public Task PauseAsync()
+		{
+			throw new NotImplementedException();
+		}
+
+		public Task ResumeAsync()
+		{
+			throw new NotImplementedException();
+		}
+	}
+
+	class EvtevoCanSkip : IEvtevoCanSkip
+	{
+		public Task SkipAsync(SkipDirection direction, double skip)
+		{
+			throw new NotImplementedException();
+		}
+	}
+
+	class EvtevoPositionable : IEvtevoPositionable
+	{
+		public Task StartAsync(double position)
+		{
+			throw new NotImplementedException();
+		}
+
+		public Task DragAsync(double position)
+		{
+			throw new NotImplementedException();
+		}
+	}
+
+	class EvtevoPlayerPosition : IEvtevoPlayerPosition
+	{
+		public double Marker => throw new NotImplementedException();
+	}
+
 	class EvtevoPlayerGlobalControls : IEvtevoPlayerGlobalControls
 	{
 		/// <summary>

@@ -111,7 +111,7 @@ namespace EVTEVO.UniViewer.UI.Controls
             if (context.EventArgs is not SelectionChangedEventArgs selectionChangedEventArgs) return;
             if (selectionChangedEventArgs.Source is not ListBox channelSelectionListBox) return;
             // Selection is only mirrored to the channel bar for audio sessions.
-            if (_state.Session.SessionType == SessionType.Audio)
+            if (_state.Session.SessionType == SessionType.Notewise3)
             {
                 var selectedChannel = channelSelectionListBox.SelectedItem as SessionChannelModel;
 

@@ -210,7 +210,7 @@ namespace EVTEVO.UniViewer.UI.Controls
         {
             // Access sessions show elapsed time; the other branch shows an absolute date built
             // from the media start.
-            if (_state.Session.SessionType == SessionType.Access)
+            if (_state.Session.SessionType == SessionType.SingleFile)
             {
                 var span = TimeSpan.FromSeconds(_playbackService.Marker);
                 CurrentTimeSpan = span;
@@ -290,7 +290,7 @@ namespace EVTEVO.UniViewer.UI.Controls
             {
                 // Only one skip runs at a time; a key press while a skip is pending is dropped,
                 // but the arrows are still refreshed.
-                _playTask = _playbackService.Skip(Playback.SkipDirection.Ahead, CurrentIncrementSeconds);
+                _playTask = _playbackService.Skip(Playback.SkipDirection.Forward, CurrentIncrementSeconds);
             }
             NotifyArrows();
         }
@@ -303,7 +303,7 @@ namespace EVTEVO.UniViewer.UI.Controls
             //Don't try rewinding if we are already attempting to skip.
             if (_playTask == null || _playTask.IsCompleted)
             {
-                _playTask = _playbackService.Skip(Playback.SkipDirection.Back, CurrentIncrementSeconds);
+                _playTask = _playbackService.Skip(Playback.SkipDirection.Backward, CurrentIncrementSeconds);
             }
             NotifyArrows();
         }

@@ -145,7 +145,7 @@ namespace EVTEVO.UniViewer.UI.Core
         /// <param name="options">The set of buttons to display in the box.</param>
         /// <returns>The selected option.</returns>
         public MessageBoxResponse ShowMessageBox(string message, string title = null,
-                                          MessageBoxOptions options = MessageBoxOptions.Ok)
+                                          Controls.MessageBoxOptions options = Controls.MessageBoxOptions.Ok)
         {
             // Blocks until the box closes and returns the view model's Selection.
             return ShowDialog<MessageBoxViewModel>(dialog =>

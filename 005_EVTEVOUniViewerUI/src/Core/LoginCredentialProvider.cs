@@ -16,7 +16,7 @@ namespace EVTEVO.UniViewer.UI.Core
             _dialogManager = dialogManager;
         }
         
-        public (string username, string password) GetCredentials()
+        public (string UserName, string Password) GetCredentials()
         {
             var loginViewModel = _dialogManager.ShowDialog<LoginViewModel>();
 

@@ -53,8 +53,8 @@ namespace EVTEVO.UniViewer.UI.Core
         public void UpdateSource()
         {
             // Source only changes when the current theme has a non-null Uri, so a theme with no
-            // source keeps whatever was loaded before.
-            var source = _sources[App.Theme];
+            // source keeps whatever was loaded before. Until a theme is chosen the first one is used.
+            var source = _sources[App.Theme ?? default(Theme)];
             if (source != null && Source != source)
             {
                 Source = source;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EVTEVO.Playback;
 using EVTEVO.UniViewer.UI.Models;
-using EVTEVO.UniViewer.UI.Models.Channels;
 
 namespace EVTEVO.UniViewer.UI.Core
 {

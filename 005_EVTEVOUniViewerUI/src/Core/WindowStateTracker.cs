@@ -1,7 +1,6 @@
 using System.Windows;
 using Caliburn.Micro;
 using EVTEVO.UniViewer.UI.Core.Events;
-using EVTEVO.UniViewer.UI.Models.Channels;
 
 namespace EVTEVO.UniViewer.UI.Core
 {

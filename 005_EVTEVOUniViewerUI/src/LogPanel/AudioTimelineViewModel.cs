@@ -58,7 +58,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
         public void MarkIn()
         {
             // to limit risk, this will be hidden completely for radio
-            if (_state.Session.SessionType == SessionType.Audio)
+            if (_state.Session.SessionType == SessionType.Notewise3)
             {
                 // Clearing mark-out before setting mark-in stops the bar from holding a new in
                 // point after an old out point.
@@ -71,7 +71,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
         public void MarkOut()
         {
             // to limit risk, this will be hidden completely for radio
-            if (_state.Session.SessionType == SessionType.Audio)
+            if (_state.Session.SessionType == SessionType.Notewise3)
             {
                 AudioBlockPlayer.MarkOutMarker = _state.MarkOutMarker;
             }
@@ -93,7 +93,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
             {
                 // Audio and VDR sessions compare against the session marker, other types against
                 // the scrub bar position.
-                if ((_state.Session.SessionType == SessionType.Audio) || (_state.Session.SessionType == SessionType.VDR))
+                if ((_state.Session.SessionType == SessionType.Notewise3) || (_state.Session.SessionType == SessionType.JVL))
                 {
                     if (_state.MarkOutMarker <= _playbackService.SessionMarker)
                     {
@@ -129,7 +129,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
         public void MarkInMarkOutClear()
         {
             // to limit risk, this will be hidden completely for radio
-            if (_state.Session.SessionType == SessionType.Audio)
+            if (_state.Session.SessionType == SessionType.Notewise3)
             {
                 AudioBlockPlayer.MarkInMarker = 0;
                 AudioBlockPlayer.MarkOutMarker = 0;
@@ -157,7 +157,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
         {
             // The block player is only created for audio sessions; for other types it stays null
             // and the block and mark commands must not reach it.
-            if (_state.Session.SessionType == SessionType.Audio)
+            if (_state.Session.SessionType == SessionType.Notewise3)
             {
                 AudioBlockPlayer = new UniViewerBlockPlayer(_audioTimelineView.AudioBarsControlPlayback,
                                                             _audioTimelineView.AudioBarsControlPlaybackOverview,

@@ -154,7 +154,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
             }
 
             var seconds = 0d;
-            var rowData = _highlightedRow?.DataContext as SessionNotesModel;
+            var rowData = _highlightedRow?.DataContext as SessionNotesBaseModel;
             if (rowData != null)
             {
                 // Notes carry absolute times, so the offset is taken from the session start;

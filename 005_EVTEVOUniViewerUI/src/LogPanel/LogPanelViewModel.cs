@@ -160,12 +160,12 @@ namespace EVTEVO.UniViewer.UI.LogPanel
             }
         }
 
-        public bool IsAudioToolbarVisible => _state.Session.SessionType == SessionType.Audio;
+        public bool IsAudioToolbarVisible => _state.Session.SessionType == SessionType.Notewise3;
 
         public bool IsMarkInMarkOutSaveEnabled => _state.IsSegmentReady;
 
-        public bool IsSessionFile => _state.Session.SessionType == SessionType.Audio ||
-            _state.Session.SessionType == SessionType.Video;
+        public bool IsSessionFile => _state.Session.SessionType == SessionType.Notewise3 ||
+            _state.Session.SessionType == SessionType.JVL;
 
         protected override void OnInitialize()
         {
@@ -404,7 +404,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
                 this.SelectedTabIndex = 0;
             }
 
-            this.IsAudioTimelineVisible = _state.Session.SessionType == SessionType.Audio;
+            this.IsAudioTimelineVisible = _state.Session.SessionType == SessionType.Notewise3;
             // New session data clears the search box and the active tab's confirmed word, so a
             // search from the previous session is not re-applied.
             this.KeywordFilter = null;

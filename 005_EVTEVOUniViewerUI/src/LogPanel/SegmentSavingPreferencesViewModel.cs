@@ -57,7 +57,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
         {
             // For NotewiseH sessions the media extension is never set, so a NoLog save builds its
             // filter without an extension.
-            if (_state.Session.SessionType != SessionType.NotewiseH)
+            if (_state.Session.SessionType != SessionType.SingleFile)
             {
                 var fileName = (await _playbackService.GetSessionMediaInfo()).FirstOrDefault();
                 _fileExtension = new FileInfo(fileName.FileInfo.Path + "\\" + fileName.FileInfo.Filename).Extension;
@@ -231,7 +231,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
                     break;
 
-                case SessionType.EvtevoLivescan:
+                case SessionType.JVL:
                     var jvlSession = _state.Session.GetSession<JvlPublishSession>().OriginalEntity.Clone();
 
                     switch (logPreference)

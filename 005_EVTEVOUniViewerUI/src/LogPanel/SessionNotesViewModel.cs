@@ -284,7 +284,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
             // Add all of the events to the log.
             switch (_state.Session.SessionType)
             {
-                case SessionType.Notewise:
+                case SessionType.Notewise3:
                     OnNwSessionReady();
                     break;
                 case SessionType.JVL:

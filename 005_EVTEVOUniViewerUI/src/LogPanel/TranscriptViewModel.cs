@@ -51,7 +51,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
         {
             // The transcript is reloaded only when the session's data object has changed;
             // otherwise the tab keeps its existing rows.
-            if (_allTranscriptEntries != _state.Session.Transcript.Data)
+            if (_allTranscriptEntries != _state.Session.Transcript?.Data)
             {
                 _allTranscriptEntries = _state.Session.Transcript?.Data;
                 LoadTranscript();
@@ -62,9 +62,8 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
         public async Task JumpToTimeInMedia(DataGrid sender)
         {
-            // The selected row index is used directly against the session data, which assumes the
-            // source list is in the same start order as the displayed rows.
-            var entry = _state.Session.Transcript?.Data[sender.SelectedIndex];
+            // The selected row carries its own entry, since the rows are sorted by start time.
+            var entry = (sender.SelectedItem as TranscriptEntryDisplayModel)?.DataObject;
             if (entry != null)
             {
                 await _playbackService.MoveMarkerAndKeepPlayerState(entry.Start.TotalSeconds);

@@ -65,7 +65,7 @@ namespace EVTEVO.UniViewer.UI.Models
                 switch (DataObject)
                 {
                     case null:
-                        return SessionType.None;
+                        return SessionType.SingleFile;
                     case UniSessionDto<Notewise3PublishSession> _:
                         return SessionType.Notewise3;
                     case UniSessionDto<JvlPublishSession> _:

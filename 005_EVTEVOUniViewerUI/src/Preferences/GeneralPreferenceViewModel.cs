@@ -38,7 +38,7 @@ namespace EVTEVO.UniViewer.UI.Preferences
 			set
 			{
 				_selectedTheme = value;
-				var themeParsed = Theme.Blue;
+				var themeParsed = Theme.Sky;
 				// The value is already a Theme, so the parse round trip only succeeds for named
 				// members; a number with no name is not applied.
 				if (Theme.TryParse(_selectedTheme.ToString(), out themeParsed))
@@ -89,7 +89,7 @@ namespace EVTEVO.UniViewer.UI.Preferences
 			set
 			{
 				_speakerSetting = value;
-				var audiosettingParsed = EvtevoAudioOutputChannels.Both;
+				var audiosettingParsed = EvtevoAudioOutputChannels.Stereo;
 				if (System.Enum.TryParse(_speakerSetting.ToString(), out audiosettingParsed))
 				{
 					_playbackService.SetSpeaker(audiosettingParsed);

@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using EVTEVO.UniViewer.Core;
 using EVTEVO.UniViewer.Core.Entities;
-using EVTEVO.UniViewer.Core.Playback;
 using EVTEVO.UniViewer.Core.Utilities;
 using EVTEVO.UniViewer.UI.Core;
 using EVTEVO.UniViewer.UI.Models;
@@ -242,7 +241,7 @@ namespace EVTEVO.UniViewer.UI.PropertiesPanel
         public void SelectFile(FileDisplayModel file)
         {
             //Explicit validation to ensure medias are only swapped between medias
-            if (_state.Session.SessionType != SessionType.Single)
+            if (_state.Session.SessionType != SessionType.SingleFile)
             {
                 SelectMediaFile(file);
             }

@@ -13,7 +13,6 @@ using System.Linq;
 using EVTEVO.UniViewer.Core.Utilities;
 using EVTEVO.UniViewer.Core.Entities;
 using EVTEVO.UniViewer.Core.Entities.JVL;
-using EVTEVO.UniViewer.Core.Playback;
 using EVTEVO.UniViewer.UI.Core;
 using System.IO;
 
@@ -198,7 +197,7 @@ namespace EVTEVO.UniViewer.UI.PropertiesPanel
             #endregion
 
             #region ExhibitsTab
-            if (_state.Session.SessionType == SessionType.Jvl)
+            if (_state.Session.SessionType == SessionType.JVL)
             {
                 IsJvlFile = true;
 

@@ -55,9 +55,9 @@ namespace EVTEVO.UniViewer.UI.PropertiesPanel
             UserSessionProperties = _state.SessionProperties;
             _eventAggregator.PublishOnUIThread(new SessionPropertySelected());
 
-            // Only network server and default sessions record their choices; other session types
+            // Only Notewise and JVL sessions record their choices; other session types
             // still toggle but add nothing to the saved lists.
-            if (_state.Session.SessionType == SessionType.NetworkServerDB)
+            if (_state.Session.SessionType == SessionType.Notewise3)
             {
                 if (_state.SessionProperties.First(sp => sp == propertyClicked).PropertyChecked)
                 {
@@ -70,7 +70,7 @@ namespace EVTEVO.UniViewer.UI.PropertiesPanel
                     UserSettings.NWSelectedProperties.Remove(_state.SessionProperties.First(sp => sp == propertyClicked).PropertyLabel);
                 }
             } 
-            else if (_state.Session.SessionType == SessionType.Default) 
+            else if (_state.Session.SessionType == SessionType.JVL) 
             {
                 if (_state.SessionProperties.First(sp => sp == propertyClicked).PropertyChecked)
                 {

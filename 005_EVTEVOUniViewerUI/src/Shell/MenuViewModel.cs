@@ -21,7 +21,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using EVTEVO.Flex.Core;
 using EVTEVO.Flex.Core.Config;
-using EVTEVO.UniViewer.Common;
 using EVTEVO.UniViewer.Core;
 using EVTEVO.UniViewer.Core.Configuration;
 using EVTEVO.UniViewer.Core.Entities;
@@ -182,7 +181,7 @@ namespace EVTEVO.UniViewer.UI.Shell
     public bool IsStereoChecked => _userSettings.SelectedSpeaker == "Stereo";
     public bool IsMonoChecked => _userSettings.SelectedSpeaker == "Mono";
 
-    public bool IsSessionFile => _state.Session.SessionType == SessionType.Notewise || _state.Session.SessionType == SessionType.Jvl;
+    public bool IsSessionFile => _state.Session.SessionType == SessionType.Notewise3 || _state.Session.SessionType == SessionType.JVL;
     public string PlayPauseHeader => _playbackService.CurrentPlayerState == Playback.PlayerState.Playing ? "Pause" : "Play";
 
     public MenuViewModel(IEventAggregator eventAggregator,
@@ -297,11 +296,11 @@ namespace EVTEVO.UniViewer.UI.Shell
       var reportModel = new SessionReportModel();
       switch (_state.Session.SessionType)
       {
-        case SessionType.Notewise:
+        case SessionType.Notewise3:
           var n3Session = _state.Session.GetSession<Notewise3PublishSession>().OriginalEntity;
           reportModel.CopyFromNotewise3Session(n3Session);
           return reportModel;
-        case SessionType.Jvl:
+        case SessionType.JVL:
           var jvlSession = _state.Session.GetSession<JvlPublishSession>().OriginalEntity;
           reportModel.CopyFromJvlSession(jvlSession);
           return reportModel;

@@ -31,13 +31,13 @@ namespace EVTEVO.UniViewer.UI.Shell
             var popup = ((Grid) ((ToggleButton) sender).Parent).FindName("PlaybackRatePopup") as Popup;
             // Focus moves into the wheel so that Escape key-ups reach the popup's PreviewKeyUp
             // handler.
-            Keyboard.Focus((Wheel.Wheel) popup?.Child);
+            Keyboard.Focus((WpfControls.Wheel.Wheel) popup?.Child);
         }
 
         private void GlobalVolumeButton_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             var popup = ((Grid)((ToggleButton)sender).Parent).FindName("GlobalVolumePopup") as Popup;
-            Keyboard.Focus((Wheel.Wheel)popup?.Child);
+            Keyboard.Focus((WpfControls.Wheel.Wheel)popup?.Child);
         }
 
         private void PlaybackRatePopup_Closed(object sender, System.EventArgs e)

@@ -21,6 +21,7 @@ using EVTEVO.UniViewer.UI.Controls;
 using EVTEVO.UniViewer.UI.Core;
 using EVTEVO.UniViewer.UI.Core.Commands;
 using EVTEVO.UniViewer.UI.Core.Events;
+using HotKeyEvents = EVTEVO.UniViewer.UI.Core.Events.HotKeyEvents;
 using EVTEVO.UniViewer.UI.Help;
 using EVTEVO.UniViewer.UI.Models;
 using EVTEVO.UniViewer.UI.Shell.Popout;
@@ -187,7 +188,7 @@ namespace EVTEVO.UniViewer.UI.Shell
 
         public string MuteActionText => IsMuted ? "Unmute" : "Mute";
 
-        public bool ShowSingleFileTC => _state.Session.SessionType == SessionType.JVLAudio;
+        public bool ShowSingleFileTC => _state.Session.SessionType == SessionType.SingleFile;
 
         public DateTime? CurrentPlayerDateTime => TimeControl.CurrentDateTime;
         public TimeSpan CurrentPlayerTimeSpan => TimeControl.CurrentTimeSpan;
@@ -198,7 +199,7 @@ namespace EVTEVO.UniViewer.UI.Shell
         {
             get
             {
-                if (_state.Session.SessionType == SessionType.JVLAudio)
+                if (_state.Session.SessionType == SessionType.SingleFile)
                 {
                     return "00:00:00";
                 }
@@ -216,7 +217,7 @@ namespace EVTEVO.UniViewer.UI.Shell
                     return "00:00:00";
                 }
 
-                if (_state.Session.SessionType != SessionType.JVLAudio)
+                if (_state.Session.SessionType != SessionType.SingleFile)
                 {
                     return _state.ScrubBarEndTime?.ToString("hh\\:mm\\:ss tt").ToLower();
                 }
@@ -317,7 +318,7 @@ namespace EVTEVO.UniViewer.UI.Shell
             outputDevices.RemoveAt(0);
             foreach (var outputDevice in outputDevices)
             {
-                OutputDevices.Add(new EVTEVO.UniViewer.UI.Models.OutputDeviceModel(outputDevice));
+                OutputDevices.Add(new EVTEVO.UniViewer.UI.Models.OutputDeviceModel(outputDevice, false));
             }
 
             NotifyOfPropertyChange(() => OutputDevices);
@@ -338,7 +339,7 @@ namespace EVTEVO.UniViewer.UI.Shell
 
                 // A single audio file at startup shows elapsed time from zero and hides the date.
                 // The method returns here, so none of the default setup below runs.
-                if (_state.Session.SessionType == SessionType.JVLAudio)
+                if (_state.Session.SessionType == SessionType.SingleFile)
                 {
                     TimeControl.TimeControlInfo = new TimeControlModel(TimeSpan.Zero);
                     TimeControl.IsHourVisible = _state.FileDataModel?.MediaInfo?.Duration.Hours > 0;
@@ -579,7 +580,7 @@ namespace EVTEVO.UniViewer.UI.Shell
             List<EVTEVO.UniViewer.UI.Models.SessionPropertyModel> propertyModels = new();
             switch (_state.Session.SessionType)
             {
-                case SessionType.Notewise:
+                case SessionType.Notewise3:
                 {
                     UniSessionDto<Notewise3PublishSession> dto =
                         _state.Session.GetSession<Notewise3PublishSession>();
@@ -632,10 +633,8 @@ namespace EVTEVO.UniViewer.UI.Shell
                         propertyModels.Add(new EVTEVO.UniViewer.UI.Models.SessionPropertyModel("Digital Recording ID",
                             jvlSession.DigitalRecordingIdNumber,
                             UserSettings.S7SelectedProperties.Contains("Digital Recording ID")));
-                        // The label shown is "Administrative Law Judge", but the selection is
-                        // looked up under the key "Judge".
                         propertyModels.Add(new EVTEVO.UniViewer.UI.Models.SessionPropertyModel("Administrative Law Judge",
-                            jvlSession.Judge, UserSettings.S7SelectedProperties.Contains("Judge")));
+                            jvlSession.Judge, UserSettings.S7SelectedProperties.Contains("Administrative Law Judge")));
                         propertyModels.Add(new EVTEVO.UniViewer.UI.Models.SessionPropertyModel("Representative",
                             jvlSession.Representative,
                             UserSettings.S7SelectedProperties.Contains("Representative")));
@@ -714,7 +713,7 @@ namespace EVTEVO.UniViewer.UI.Shell
                 await _playbackService.ChangeVolume(GlobalVolume);
             }
 
-            if (_state.Session.SessionType == SessionType.JVLAudio)
+            if (_state.Session.SessionType == SessionType.SingleFile)
             {
                 // A time control at or before zero also restarts the media before the end check
                 // below runs.
@@ -769,11 +768,11 @@ namespace EVTEVO.UniViewer.UI.Shell
 
         public async Task PlayPause()
         {
-            // Stopped and end-of-file states also count as paused, so the toggle starts play from
+            // Ready and ended states also count as paused, so the toggle starts play from
             // them.
             if (_playbackService.CurrentPlayerState == PlayerState.Paused ||
-                _playbackService.CurrentPlayerState == PlayerState.Stopped ||
-                _playbackService.CurrentPlayerState == PlayerState.EndOfFile)
+                _playbackService.CurrentPlayerState == PlayerState.Ready ||
+                _playbackService.CurrentPlayerState == PlayerState.Ended)
             {
                 await Play();
             }
@@ -796,9 +795,9 @@ namespace EVTEVO.UniViewer.UI.Shell
             // The config is reloaded on every skip so that a skip rate changed in preferences
             // applies at once.
             RefreshConfig();
-            if (PlayerState != PlayerState.FastForward || PlayerState != PlayerState.Rewind)
+            // The player has no fast-forward or rewind state (PlayerState), so every skip is tried.
             {
-                if (direction == SkipDirection.Rewind)
+                if (direction == SkipDirection.Backward)
                 {
                     // Rewind is done only if it lands after zero. With the marker at 5 and a skip
                     // rate of 5, nothing happens.
@@ -1059,10 +1058,10 @@ namespace EVTEVO.UniViewer.UI.Shell
                     await PlayPause();
                     break;
                 case PlayRecording.PlayOptions.Rewind:
-                    await Skip(SkipDirection.Rewind);
+                    await Skip(SkipDirection.Backward);
                     break;
                 case PlayRecording.PlayOptions.FastForward:
-                    await Skip(SkipDirection.FastForward);
+                    await Skip(SkipDirection.Forward);
                     break;
             }
         }

@@ -251,7 +251,7 @@ namespace EVTEVO.StreamingAPI.MFormats.Core
             _isDisposed = true;
 
             Writer.MFClose();
-            Marshal.ReleaseComObject(Writer);
+            if (Marshal.IsComObject(Writer)) Marshal.ReleaseComObject(Writer);
             Writer = null;
         }
     }

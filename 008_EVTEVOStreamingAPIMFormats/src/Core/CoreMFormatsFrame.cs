@@ -147,7 +147,7 @@ namespace EVTEVO.StreamingAPI.MFormats.Core
             {
                 // Releases the COM reference now rather than waiting for finalization; later calls
                 // on this object then see a null frame.
-                Marshal.ReleaseComObject(Frame);
+                if (Marshal.IsComObject(Frame)) Marshal.ReleaseComObject(Frame);
                 Frame = null;
             }
         }

@@ -30,7 +30,7 @@ namespace EVTEVO.StreamingAPI.MFormats.Core
             // Close before releasing the COM reference, and drop it so no later call can reach a
             // released object.
             Live.MFClose();
-            Marshal.ReleaseComObject(Live);
+            if (Marshal.IsComObject(Live)) Marshal.ReleaseComObject(Live);
             Live = null;
         }
     }

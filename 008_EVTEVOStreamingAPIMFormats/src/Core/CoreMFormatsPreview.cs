@@ -122,7 +122,7 @@ namespace EVTEVO.StreamingAPI.MFormats.Core
             D3dControl?.Dispose();
             D3dControl = null;
             Preview.MFClose();
-            Marshal.ReleaseComObject(Preview);
+            if (Marshal.IsComObject(Preview)) Marshal.ReleaseComObject(Preview);
             Preview = null;
         }
         #endregion
@@ -178,7 +178,7 @@ namespace EVTEVO.StreamingAPI.MFormats.Core
             {
                 // The event object is released on every path, including unhandled event names and
                 // exceptions.
-                Marshal.ReleaseComObject(pEventObject);
+                if (Marshal.IsComObject(pEventObject)) Marshal.ReleaseComObject(pEventObject);
             }
         }
         private void WpfNextFrame(object pEventObject)

@@ -13,7 +13,7 @@ namespace EVTEVO.StreamingAPI.MFormats.Core
             // Selecting all audio tracks must come after opening the file.
             InternalReader.ReaderOpen(filename, "");
             InternalReader.PropsSet("audio_track", "all");
-            InternalReader.PropsGet("info::metadata.comment", out var comment);
+            InternalReader.PropsGet("info::metadata::comment", out var comment);
             // An exact "StereoChannels" comment marks a file with inserted stereo channels; a
             // missing comment gives false.
             IsStereoChannelInserted = string.Equals(comment, "StereoChannels");
@@ -30,7 +30,7 @@ namespace EVTEVO.StreamingAPI.MFormats.Core
             _isDisposed = true;
             // Closed before the COM reference is released, and only once.
             InternalReader.ReaderClose();
-            Marshal.ReleaseComObject(InternalReader);
+            if (Marshal.IsComObject(InternalReader)) Marshal.ReleaseComObject(InternalReader);
             InternalReader = null;
         }
     }

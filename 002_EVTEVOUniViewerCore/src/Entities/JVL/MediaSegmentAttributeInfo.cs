@@ -32,6 +32,12 @@ namespace EVTEVO.UniViewer.Core.Entities.JVL
                     reader.ReadEndElement();
                 }
             }
+            else
+            {
+                // An empty element has no Name or Value; reading past it leaves the reader on the
+                // next sibling as for a full one.
+                reader.Read();
+            }
         }
 
         public void WriteXml(XmlWriter writer)

@@ -33,7 +33,6 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
                 masterInfo.HearingOfficeCode = master.Element("HearingOfficeCode").Value;
                 masterInfo.HearingReporter = master.Element("HearingReporter").Value;
                 masterInfo.DigitalRecordingIdNumber = master.Element("DigitalRecordingIdNumber").Value;
-                masterInfo.Department = master.Element("Department").Value;
                 masterInfo.Judge = master.Element("Judge").Value;
                 masterInfo.Representative = master.Element("Representative").Value;
                 masterInfo.VocationalExpert = master.Element("VocationalExpert").Value;
@@ -47,7 +46,6 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
                 masterInfo.MasterId = new Guid(master.Element("MasterId").Value);
                 masterInfo.Id = master.Element("Id").Value;
                 masterInfo.Title = master.Element("Title").Value;
-                masterInfo.Department = master.Element("Department").Value;
             }
 
             // Backwards compatilibity with center hearing room pack element
@@ -66,8 +64,7 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
             masterInfo.Sessions = new List<SessionInfo>();
 
             XElement sessions = master.Element("Sessions");
-            // A missing or empty Sessions element yields an empty list, and in that case Exhibits
-            // is never read and stays null.
+            // A missing or empty Sessions element yields an empty list.
             if (sessions != null && sessions.HasElements)
             {
                 foreach (var session in sessions.Elements("Session"))
@@ -241,9 +238,9 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
 
                     masterInfo.Sessions.Add(sessionInfo);
                 }
+            }
 
-                // Exhibits are read once per master, not per session; the placement inside the
-                // sessions branch ties them to having at least one session.
+                // Exhibits are read once per master, not per session.
                 masterInfo.Exhibits = new List<ExhibitInfo>();
                 XElement exhibits = master.Element("Exhibits");
                 if (exhibits != null && exhibits.HasElements)
@@ -262,7 +259,6 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
                         masterInfo.Exhibits.Add(exhibitInfo);
                     }
                 }
-            }
 
             return masterInfo;
         }

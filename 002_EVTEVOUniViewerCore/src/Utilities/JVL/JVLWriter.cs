@@ -18,8 +18,9 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
         }
 
         /// <summary>
-        /// Builds the whole Master element in memory and then saves it to the writer. The writer is
-        /// closed when this returns, so it cannot be written to again afterwards.
+        /// Builds the whole Master element in memory and then saves it to the writer. A fresh writer
+        /// gets a whole document and is closed when this returns; a writer already inside a
+        /// document (WriteXmlList) gets the Master element only and stays open.
         /// </summary>
         public static void WriteXml(JvlPublishSession masterInfo, XmlWriter writer, double? startCutSeconds, double? endCutSeconds, List<string> files = null)
         {
@@ -65,16 +66,17 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
                         {
                             var segmentEl = new XElement("Segment");
                             segmentEl.Add(new XElement("Path", segmentInfo.Path));
-                            // The result of AddSeconds is discarded, so StartTime keeps its
-                            // original value. The exported StartTime is the unshifted time.
+                            // The exported StartTime is shifted by the start cut; the session's own
+                            // segment keeps its time.
+                            var startTime = segmentInfo.StartTime;
                             if (startCutSeconds != null && startCutSeconds > 0)
                             {
-                                segmentInfo.StartTime.AddSeconds(startCutSeconds.Value);
+                                startTime = startTime.AddSeconds(startCutSeconds.Value);
                             }
 
                             // The "s" format is sortable ISO 8601 with no offset or fraction, for
                             // example 2020-03-05T14:07:09.
-                            segmentEl.Add(new XElement("StartTime", segmentInfo.StartTime.ToString("s")));
+                            segmentEl.Add(new XElement("StartTime", startTime.ToString("s")));
 
                             segmentEl.Add(new XElement("EndTime", segmentInfo.EndTime.ToString("s")));
                             mediaSegments.Add(segmentEl);
@@ -183,6 +185,11 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
 
             // The document gets its single root only after everything is built, so a failure
             // partway through writes nothing to the writer.
+            if (writer.WriteState != WriteState.Start)
+            {
+                masterEl.WriteTo(writer);
+                return;
+            }
             xDocument.Add(masterEl);
             xDocument.Save(writer);
             writer.Close();
@@ -220,8 +227,6 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
             writer.WriteStartElement("Masters");
             foreach (var masterInfo in masters)
             {
-                // WriteXml closes the writer after the first master, so a later master or
-                // WriteEndDocument writes to a closed writer.
                 WriteXml(masterInfo, writer);
             }
             writer.WriteEndDocument();

@@ -57,11 +57,11 @@ namespace EVTEVO.UniViewer.UI.Core.Behaviors
         protected override void OnAttached()
         {
             // The command argument plays no part; each run rescans the whole grid.
-            HighlightCommand = new RelayCommand<SessionNotesModel>(HighlightTextCommand);
+            HighlightCommand = new RelayCommand<SessionNotesBaseModel>(HighlightTextCommand);
             RowsThatCanBeHighlighted = new List<DataGridRow>();
         }
 
-        public void HighlightTextCommand(SessionNotesModel notes)
+        public void HighlightTextCommand(SessionNotesBaseModel notes)
         {
             // Cleared first so the list holds only the rows matched by this run.
             RowsThatCanBeHighlighted.Clear();

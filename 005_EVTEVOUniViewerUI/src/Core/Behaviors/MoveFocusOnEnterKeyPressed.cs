@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using EVTEVO.UniViewer.UI.Core.Utilities;
 using Microsoft.Xaml.Behaviors;
 
 namespace EVTEVO.UniViewer.UI.Core.Behaviors

@@ -98,7 +98,7 @@ namespace EVTEVO.UniViewer.UI.Core.Reports
                     var nw3 = session.GetSession<Notewise3PublishSession>().OriginalEntity;
                     model.CopyFromNotewise3Session(nw3);
                     break;
-                case SessionType.JvlScribe7:
+                case SessionType.JVL:
                     var s7 = session.GetSession<JvlPublishSession>().OriginalEntity;
                     model.CopyFromJvlSession(s7);
                     break;

@@ -4,8 +4,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using EVTEVO.UniViewer.UI.Core.Events;
-using EVTEVO.UniViewer.UI.Core.Entities.ApplicationUpdate;
-using EVTEVO.UniViewer.Core.Services;
 using Microsoft.Extensions.Logging;
 using static EVTEVO.UniViewer.Core.Utilities.PathUtilities;
 

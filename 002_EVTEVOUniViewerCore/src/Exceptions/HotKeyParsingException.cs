@@ -1,0 +1,11 @@
+using System;
+
+namespace EVTEVO.UniViewer.Core.Exceptions
+{
+    public class HotKeyParsingException : Exception
+    {
+        public HotKeyParsingException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using EVTEVO.UniViewer.Core.Entities;
+using EVTEVO.UniViewer.Core.Exceptions;
+using EVTEVO.UniViewer.Core.Utilities;
+using Xunit;
+
+namespace EVTEVO.Tests.Core
+{
+    public class SessionUtilitiesTests
+    {
+        [Theory]
+        [InlineData(@"C:\logs\hearing.jvl", SessionType.JVL)]
+        [InlineData("/logs/Session 1.ntwslog", SessionType.Notewise3)]
+        [InlineData("/media/2020-03-05_14.07.09.wav", SessionType.SingleFile)]
+        [InlineData("/media/interview.MP4", SessionType.SingleFile)]
+        [InlineData("/logs/HEARING.JVL", SessionType.JVL)]
+        public void TellsTheSessionTypeFromTheExtension(string path, SessionType expected)
+        {
+            Assert.Equal(expected, SessionUtilities.DetermineSessionTypeFromPath(path));
+        }
+
+        [Theory]
+        [InlineData("/logs/report.pdf")]
+        [InlineData("/logs/no-extension")]
+        public void OtherFilesAreNotSupported(string path)
+        {
+            Assert.Throws<FileTypeNotSupportedException>(() => SessionUtilities.DetermineSessionTypeFromPath(path));
+        }
+    }
+}

@@ -1,0 +1,147 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using EVTEVO.StreamingAPI.Graph;
+using Xunit;
+
+namespace EVTEVO.Tests.Engine
+{
+    public class FileGraphTests : IDisposable
+    {
+        private readonly EngineGraph _engine = new EngineGraph();
+
+        public void Dispose() => _engine.Dispose();
+
+        /// <summary>Reader, switcher and, optionally, the speed control in front of a file writer.</summary>
+        private IGraphControls FileGraph(string input, string output, bool speedControl)
+        {
+            var sources = _engine.Sources();
+            sources.AddInputFileReader("Reader", input, AudioChannelsMix.DiscreteOnly, false);
+
+            var channels = _engine.Channels();
+            channels.SetOutputPath(_engine.Folder);
+            channels.AddVideoSwitcherFilter("Switcher", 0);
+            channels.AddFileWriterFilter("Writer", output, false, "format='wav'", false, true, false);
+            if (speedControl)
+            {
+                channels.AddSpeedControlFilter("Speed");
+                channels.ConnectFilters("Switcher", "Speed", false);
+                channels.ConnectFilters("Speed", "Writer", false);
+            }
+            else
+            {
+                channels.ConnectFilters("Switcher", "Writer", false);
+            }
+            channels.AddChannel("Switcher");
+            return _engine.Create(sources, channels);
+        }
+
+        [Fact]
+        public async Task FileGraphCopiesTheSamplesOfAWav()
+        {
+            var input = WavFile.Tones(2, 48000, 1.0);
+            input.Save(_engine.PathOf("in.wav"));
+
+            await _engine.RunToEndAsync(FileGraph(_engine.PathOf("in.wav"), "out.wav", false), "Reader");
+
+            var output = WavFile.Load(_engine.PathOf("out.wav"));
+            Assert.Equal(48000, output.SampleRate);
+            Assert.Equal(2, output.Channels.Length);
+            Assert.Equal(input.Channels[0], output.Channels[0]);
+            Assert.Equal(input.Channels[1], output.Channels[1]);
+        }
+
+        [Fact]
+        public void MediaInfoGivesDurationAndChannelCount()
+        {
+            WavFile.Tones(3, 44100, 0.5).Save(_engine.PathOf("three.wav"));
+
+            var info = ((IMediaServices)_engine.Engine).GetMediaInfo(_engine.PathOf("three.wav"));
+
+            Assert.Equal(0.5, double.Parse(info["info.duration"], CultureInfo.InvariantCulture), 3);
+            Assert.Equal("3", info["audio.channelcount"]);
+            Assert.Equal("44100", info["audio.samplerate"]);
+            Assert.Equal("true", info["info.hasaudio"]);
+            Assert.Equal("false", info["info.hasvideo"]);
+        }
+
+        [Fact]
+        public async Task MutedChannelComesOutSilent()
+        {
+            var input = WavFile.Tones(2, 48000, 0.5);
+            input.Save(_engine.PathOf("in.wav"));
+            var graph = FileGraph(_engine.PathOf("in.wav"), "muted.wav", false);
+
+            _engine.Find<IMutable>(graph, "Reader").MuteChannel(1, true);
+            await _engine.RunToEndAsync(graph, "Reader");
+
+            var output = WavFile.Load(_engine.PathOf("muted.wav"));
+            Assert.Equal(input.Channels[0], output.Channels[0]);
+            Assert.True(output.Channels[1].All(s => s == 0));
+        }
+
+        [Fact]
+        public async Task SpeedControlAtRateTwoHalvesTheAudio()
+        {
+            var input = WavFile.Tones(2, 48000, 3.0);
+            input.Save(_engine.PathOf("in.wav"));
+            var graph = FileGraph(_engine.PathOf("in.wav"), "fast.wav", true);
+
+            _engine.Find<IPlaybackRate>(graph, "Speed").SetPlaybackRate(2.0);
+            await _engine.RunToEndAsync(graph, "Reader");
+
+            var output = WavFile.Load(_engine.PathOf("fast.wav"));
+            var ratio = (double)output.Length / input.Length;
+            Assert.InRange(ratio, 0.42, 0.52);
+            Assert.True(output.Channels[0].Max(s => Math.Abs((int)s)) > 8000);
+        }
+
+        [Fact]
+        public async Task SeekBeforeStartReadsFromThatTime()
+        {
+            var input = WavFile.Tones(2, 48000, 1.0);
+            input.Save(_engine.PathOf("in.wav"));
+            var graph = FileGraph(_engine.PathOf("in.wav"), "tail.wav", false);
+
+            _engine.Find<ISourcePosition>(graph, "Reader").CurrentPosition = 0.5;
+            await _engine.RunToEndAsync(graph, "Reader");
+
+            var output = WavFile.Load(_engine.PathOf("tail.wav"));
+            Assert.Equal(input.Channels[0].Skip(24000).ToArray(), output.Channels[0]);
+        }
+
+        [Fact]
+        public async Task PlaybackThroughThePreviewRunsInRealTime()
+        {
+            WavFile.Tones(2, 48000, 1.0).Save(_engine.PathOf("in.wav"));
+            var sources = _engine.Sources();
+            sources.AddInputFileReader("Reader", _engine.PathOf("in.wav"), AudioChannelsMix.StereoPlusDiscrete, false);
+            var channels = _engine.Channels();
+            channels.AddVideoSwitcherFilter("Switcher", 0);
+            channels.AddSpeedControlFilter("Speed");
+            channels.AddPreviewWpfFilter("Preview", true, "", true);
+            channels.ConnectFilters("Switcher", "Speed", false);
+            channels.ConnectFilters("Speed", "Preview", false);
+            channels.AddChannel("Switcher");
+            var graph = _engine.Create(sources, channels);
+            var reader = _engine.Find<ISourcePosition>(graph, "Reader");
+
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            await _engine.RunToEndAsync(graph, "Reader");
+
+            Assert.InRange(clock.Elapsed.TotalSeconds, 0.7, 3.0);
+            Assert.Equal(1.0, reader.CurrentPosition, 2);
+        }
+
+        [Fact]
+        public async Task MissingFileFailsTheGraph()
+        {
+            var build = Task.Run(() => FileGraph(_engine.PathOf("absent.wav"), "never.wav", false));
+
+            Assert.Same(build, await Task.WhenAny(build, Task.Delay(TimeSpan.FromSeconds(10))));
+            var error = await Assert.ThrowsAnyAsync<Exception>(() => build);
+            Assert.Contains("absent.wav", error.Message);
+        }
+    }
+}
