@@ -91,8 +91,8 @@ namespace EVTEVO.StreamingAPI.MFormats
         {
             var p = new ValidateParameters("BuildInputCamera", json.Parameters);
 
-            // An undefined (native) resolution hands the name and format straight to the builder; any other
-            // resolution builds a scaled device first.
+            // An undefined (native) resolution hands the name and format straight to the builder;
+            // any other resolution builds a scaled device first.
             if (p.ScaledResolution() == VideoResolution.Undefined)
             {
                 _builder.AddInputCamera(json.Name, p.DeviceName(), p.Format());

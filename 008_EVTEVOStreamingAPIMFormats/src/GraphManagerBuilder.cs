@@ -32,7 +32,16 @@ namespace EVTEVO.StreamingAPI.MFormats
     public IGraphControls Build()
     {
       // Filter setup runs before the manager object is created.
-      FilterSetup.SetupAsync();
+      try
+      {
+        FilterSetup.SetupAsync();
+      }
+      catch
+      {
+        // No manager will exist to dispose the task queue, whose thread would keep the process alive.
+        TaskQueue.Dispose();
+        throw;
+      }
 
       return CreateGraphManager();
     }

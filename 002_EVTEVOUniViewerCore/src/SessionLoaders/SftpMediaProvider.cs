@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Renci.SshNet;
+using EVTEVO.UniViewer.Core.Utilities;
 
 namespace EVTEVO.UniViewer.Core.SessionLoaders
 {
@@ -41,6 +42,7 @@ namespace EVTEVO.UniViewer.Core.SessionLoaders
 
 			return client
 				.ListDirectory(pathUri.AbsolutePath)
+				.Where(x => x.IsRegularFile && SupportedMediaTypes.AllMediaFileExtensions.Any(ext => x.Name.EndsWith(ext, StringComparison.OrdinalIgnoreCase)))
 				.Select(x => new UriBuilder(pathUri) { Path = $"{new UriBuilder(pathUri).Path}/{x.Name}" })
 				.Select(x => x.Uri.ToString())
 				.ToList();

@@ -13,7 +13,7 @@ using System.Windows.Input;
 namespace EVTEVO.UniViewer.UI.Controls
 {
     /// <summary>
-    /// Shows the playback position as a running time for Access sessions and as a date otherwise,
+    /// Shows the playback position as a running time for single files and as a date otherwise,
     /// and writes the marker to user settings on shutdown.
     /// </summary>
     public class TimeControlViewModel : Screen,
@@ -208,7 +208,7 @@ namespace EVTEVO.UniViewer.UI.Controls
         /// </summary>
         private void UpdatePlayerDateTime()
         {
-            // Access sessions show elapsed time; the other branch shows an absolute date built
+            // Single files show elapsed time; the other branch shows an absolute date built
             // from the media start.
             if (_state.Session.SessionType == SessionType.SingleFile)
             {

@@ -91,7 +91,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
             // pausing.
             if (_state.MarkOutMarker > 0)
             {
-                // Audio and VDR sessions compare against the session marker, other types against
+                // Notewise and JVL sessions compare against the session marker, other types against
                 // the scrub bar position.
                 if ((_state.Session.SessionType == SessionType.Notewise3) || (_state.Session.SessionType == SessionType.JVL))
                 {

@@ -55,7 +55,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
         protected override async void OnInitialize()
         {
-            // For NotewiseH sessions the media extension is never set, so a NoLog save builds its
+            // For single files the media extension is never set, so a NoLog save builds its
             // filter without an extension.
             if (_state.Session.SessionType != SessionType.SingleFile)
             {

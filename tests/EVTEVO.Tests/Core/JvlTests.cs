@@ -265,7 +265,7 @@ namespace EVTEVO.Tests.Core
         }
 
         [Fact]
-        public void PartyListReadsAnEmptyPartyAndGoesOn()
+        public async Task PartyListReadsAnEmptyPartyAndGoesOn()
         {
             var list = new PartyInfoList();
             var xml = "<Parties><Party /><Party><FirstName>Ann</FirstName><LastName>Lee</LastName></Party></Parties>";
@@ -275,13 +275,13 @@ namespace EVTEVO.Tests.Core
 
             var read = Task.Run(() => list.ReadXml(reader));
 
-            Assert.True(read.Wait(TimeSpan.FromSeconds(10)), "ReadXml did not return");
+            Assert.Same(read, await Task.WhenAny(read, Task.Delay(TimeSpan.FromSeconds(10))));
             Assert.Equal(2, list.Parties.Count);
             Assert.Equal("Lee", list.Parties[1].LastName);
         }
 
         [Fact]
-        public void SegmentAttributeListReadsAnEmptyAttributeAndGoesOn()
+        public async Task SegmentAttributeListReadsAnEmptyAttributeAndGoesOn()
         {
             var list = new MediaSegmentAttributeInfoList();
             var xml = "<Attributes><Attribute /><Attribute><Name>Codec</Name><Value>PCM</Value></Attribute></Attributes>";
@@ -291,7 +291,7 @@ namespace EVTEVO.Tests.Core
 
             var read = Task.Run(() => list.ReadXml(reader));
 
-            Assert.True(read.Wait(TimeSpan.FromSeconds(10)), "ReadXml did not return");
+            Assert.Same(read, await Task.WhenAny(read, Task.Delay(TimeSpan.FromSeconds(10))));
             Assert.Equal(2, list.Attributes.Count);
             Assert.Equal("PCM", list.Attributes[1].Value);
         }

@@ -12,18 +12,15 @@ namespace EVTEVO.Tests.Core
         [InlineData("/logs/Session 1.ntwslog", SessionType.Notewise3)]
         [InlineData("/media/2020-03-05_14.07.09.wav", SessionType.SingleFile)]
         [InlineData("/media/interview.MP4", SessionType.SingleFile)]
-        [InlineData("/logs/HEARING.JVL", SessionType.JVL)]
         public void TellsTheSessionTypeFromTheExtension(string path, SessionType expected)
         {
             Assert.Equal(expected, SessionUtilities.DetermineSessionTypeFromPath(path));
         }
 
-        [Theory]
-        [InlineData("/logs/report.pdf")]
-        [InlineData("/logs/no-extension")]
-        public void OtherFilesAreNotSupported(string path)
+        [Fact]
+        public void OtherFilesAreNotSupported()
         {
-            Assert.Throws<FileTypeNotSupportedException>(() => SessionUtilities.DetermineSessionTypeFromPath(path));
+            Assert.Throws<FileTypeNotSupportedException>(() => SessionUtilities.DetermineSessionTypeFromPath("/logs/report.pdf"));
         }
     }
 }

@@ -1,8 +1,8 @@
 using EVTEVO.UniViewer.UI.Models;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.Rendering;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -97,7 +97,7 @@ namespace EVTEVO.UniViewer.UI.Core.Reports
             Table table = section.AddTable();
             table.TopPadding = 2;
             table.BottomPadding = 2;
-            table.Shading.Color = Color.FromArgb(100, 201, 201, 201);
+            table.Shading.Color = new Color(100, 201, 201, 201);
 
             // The two columns together fill the page width, with 10 points moved from the value
             // column to the key column.

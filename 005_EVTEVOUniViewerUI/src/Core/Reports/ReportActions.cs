@@ -90,7 +90,7 @@ namespace EVTEVO.UniViewer.UI.Core.Reports
             System.Collections.Generic.IReadOnlyCollection<SessionNotesBaseModel> selectedNotes)
         {
             var model = new SessionReportModel();
-            // Only Notewise3 and JvlScribe7 sessions can be reported; any other type throws, and
+            // Only Notewise3 and JVL sessions can be reported; any other type throws, and
             // the handlers above log that.
             switch (session.SessionType)
             {
