@@ -79,11 +79,12 @@ namespace EVTEVO.StreamingAPI.MFormats
         }
 
         /// <summary>
-        /// Never runs inline, so no task escapes the dedicated thread and the ordering holds.
+        /// Never runs inline, so no task escapes the dedicated thread and the ordering holds. It
+        /// does not throw once disposed: a caller waiting on the task that disposes the queue asks
+        /// here too.
         /// </summary>
         protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued)
         {
-            ThrowIfDisposed();
             return false;
         }
 

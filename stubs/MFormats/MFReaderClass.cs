@@ -1,5 +1,6 @@
-// Stand-in for the MFormats SDK's file reader (MFReaderClass). It reads PCM WAV files only, through
-// NAudio.Core, and hands out 1/30 s frames of their samples as 16-bit audio with no video.
+// Stand-in for the MFormats SDK's file reader (MFReaderClass). It reads PCM WAV files only, from a
+// local path or from an sftp:// URL with the user and password in it (as SFTP sessions hand them),
+// through NAudio.Core, and hands out 1/30 s frames of their samples as 16-bit audio with no video.
 using System;
 using System.Globalization;
 using System.IO;
@@ -27,9 +28,9 @@ namespace MFORMATSLib
                 CloseFile();
                 try
                 {
-                    if (!File.Exists(bsFileName))
+                    if (!IsSftp(bsFileName) && !File.Exists(bsFileName))
                         throw new FileNotFoundException("File not found", bsFileName);
-                    _file = new WaveFileReader(bsFileName);
+                    _file = IsSftp(bsFileName) ? new WaveFileReader(ReadSftp(bsFileName)) : new WaveFileReader(bsFileName);
                     var encoding = _file.WaveFormat.Encoding;
                     if (encoding != WaveFormatEncoding.Pcm && encoding != WaveFormatEncoding.IeeeFloat && encoding != WaveFormatEncoding.Extensible)
                         throw new InvalidDataException($"Unsupported WAV encoding {encoding}");
@@ -159,7 +160,7 @@ namespace MFORMATSLib
             var inv = CultureInfo.InvariantCulture;
             var format = _file.WaveFormat;
             Props.Remove("info");
-            Props.Set("info::path", Path.GetFullPath(path));
+            Props.Set("info::path", IsSftp(path) ? path : Path.GetFullPath(path));
             Props.Set("info::duration", ((double)_totalSamples / _sampleRate).ToString("R", inv));
             Props.Set("info::audio_tracks", "1");
             Props.Set("info::video_tracks", "0");
@@ -184,6 +185,27 @@ namespace MFORMATSLib
                     if (id == "ISBJ") Props.Set("info::metadata::synopsis", text);
                     off += 8 + size + (size & 1);
                 }
+            }
+        }
+
+        private static bool IsSftp(string name) => name.StartsWith("sftp://", StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Reads the file that an sftp:// URL names, logging in with the URL's user and password,
+        /// whole into memory.
+        /// </summary>
+        private static Stream ReadSftp(string url)
+        {
+            var uri = new Uri(url);
+            var user = uri.UserInfo.Split(new[] { ':' }, 2);
+            using (var client = new Renci.SshNet.SftpClient(uri.Host, uri.IsDefaultPort ? 22 : uri.Port,
+                Uri.UnescapeDataString(user[0]), user.Length > 1 ? Uri.UnescapeDataString(user[1]) : ""))
+            {
+                client.Connect();
+                var data = new MemoryStream();
+                client.DownloadFile(Uri.UnescapeDataString(uri.AbsolutePath), data);
+                data.Position = 0;
+                return data;
             }
         }
 

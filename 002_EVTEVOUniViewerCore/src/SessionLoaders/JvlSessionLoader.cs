@@ -112,7 +112,7 @@ namespace EVTEVO.UniViewer.Core.SessionLoaders
 
 		private static int GetMaxChannelCount(IEnumerable<MediaFile> mediaFiles) => mediaFiles.Max(x => x.Info.AudioInfo.ChannelCount);
 
-		private static IEvtevoMedia[] GetMedia(IEnumerable<MediaFile> mediaFiles) => mediaFiles.Select(x => x.ToEvtevoMedia()).ToArray();
+		private static IEvtevoMedia[] GetMedia(IEnumerable<MediaFile> mediaFiles) => mediaFiles.OrderBy(x => x.StartTime).Select(x => x.ToEvtevoMedia()).ToArray();
 
 		private static DateTime GetStartTimeFromFileName(string fileName)
 		{

@@ -68,6 +68,7 @@ namespace EVTEVO.UniViewer.Core.SessionLoaders
 			return mediaFiles
 				.Where(mf => string.Equals(mf.Extension, fileExtension, StringComparison.OrdinalIgnoreCase))
 				.Select(x => CreateEvtevoMedia(x, fileExtension, sessionMediaEntities))
+				.OrderBy(m => m.StartTime)
 				.ToArray();
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using EVTEVO.Factory;
@@ -58,26 +59,38 @@ namespace EVTEVO.Tests.Sessions
         /// <summary>
         /// A JVL log in the folder whose one session runs from Start to Start + 7 s, with its media
         /// in ./media: a 3 s take at Start and a 2 s take at Start + 5 s (a 2 s gap between them).
-        /// Two events, one note each, and one exhibit.
+        /// Beside the takes lie a file and a folder that are no media. Two events, one note each,
+        /// and one exhibit.
         /// </summary>
         public string TwoTakeJvl()
         {
-            Wav(Path.Combine("media", "2020-03-05_10.00.00.wav"), 3.0);
-            Wav(Path.Combine("media", "2020-03-05_10.00.05.wav"), 2.0);
+            Directory.CreateDirectory(File(Path.Combine("media", "thumbnails")));
+            global::System.IO.File.WriteAllText(File(Path.Combine("media", "notes.xml")), "<notes />");
+            return Jvl(Start, Start.AddSeconds(7), (0, 3.0), (5, 2.0));
+        }
+
+        /// <summary>
+        /// A JVL log in the folder with one session from start to end and a take in ./media for
+        /// each (seconds after Start, length), named by its start time. Two events, one note each,
+        /// and one exhibit.
+        /// </summary>
+        public string Jvl(DateTime start, DateTime end, params (double At, double Seconds)[] takes)
+        {
+            foreach (var take in takes)
+                Wav(Path.Combine("media", Start.AddSeconds(take.At).ToString("yyyy-MM-dd_HH.mm.ss", CultureInfo.InvariantCulture) + ".wav"), take.Seconds);
             var master = new JvlPublishSession
             {
                 MasterId = Guid.NewGuid(),
                 Id = "CASE-9",
-                Title = "Two takes",
+                Title = "Takes",
                 Department = "Civil",
-                Judge = "Ada Stone",
                 Sessions = new List<SessionInfo>
                 {
                     new SessionInfo
                     {
                         SessionId = Guid.NewGuid(),
-                        StartDate = Start,
-                        EndDate = Start.AddSeconds(7),
+                        StartDate = start,
+                        EndDate = end,
                         Location = "Room 2",
                         Type = "Hearing",
                         Media = new List<MediaInfo> { new MediaInfo { Path = "./media", DeviceId = Guid.NewGuid() } },
