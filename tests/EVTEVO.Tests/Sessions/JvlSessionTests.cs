@@ -50,7 +50,7 @@ namespace EVTEVO.Tests.Sessions
                 Assert.Equal("Civil", session.Department);
                 Assert.Equal(new[] { "Opening", "Recess" }, session.OriginalEntity.Sessions[0].Events.Select(e => e.Name));
                 Assert.Equal("Exhibit A", Assert.Single(session.OriginalEntity.Exhibits).Name);
-                Assert.Equal(2, (await scope.Playback.GetSessionMediaInfo()).Count);
+                Assert.Equal(new[] { 3.0, 2.0 }, (await scope.Playback.GetSessionMediaInfo()).Select(i => Math.Round(i.Duration.TotalSeconds, 3)));
 
                 // Plays the first take.
                 Assert.Equal(PlayerState.Ready, scope.Playback.CurrentPlayerState);
