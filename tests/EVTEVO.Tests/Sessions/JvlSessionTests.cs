@@ -39,7 +39,7 @@ namespace EVTEVO.Tests.Sessions
                 Assert.Equal(Start, session.StartTime);
                 Assert.Equal(Start.AddSeconds(7), session.EndTime);
                 Assert.False(session.HasVideo);
-                var media = session.Media.OrderBy(m => m.StartTime).ToArray();
+                var media = session.Media;
                 Assert.Equal(2, media.Length);
                 Assert.Equal(scope.File(Path.Combine("media", "2020-03-05_10.00.00.wav")), media[0].Filename);
                 Assert.Equal(Start, media[0].StartTime);

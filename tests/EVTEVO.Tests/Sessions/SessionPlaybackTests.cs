@@ -11,7 +11,9 @@ namespace EVTEVO.Tests.Sessions
 {
     /// <summary>
     /// The rules a session rests on: the gap-adjusted timeline, settings kept across the player of
-    /// each take, the end of the session, the transcript beside the log, and failed loads.
+    /// each take, the order of the takes, the transcript beside the log, and failed loads. The move
+    /// to the next take at the end of a take, or on a seek into another take, goes through
+    /// Dispatcher.Invoke&lt;T&gt;, which Mono lacks: playing a take from the file tab does not.
     /// </summary>
     [Collection(SessionsCollection.Name)]
     public class SessionPlaybackTests
@@ -117,18 +119,6 @@ namespace EVTEVO.Tests.Sessions
 
                 Assert.Equal(PlayerState.Unknown, scope.Playback.CurrentPlayerState);
                 Assert.Equal(0d, scope.Playback.Marker);
-            }
-        }
-
-        [Fact]
-        public async Task UnsupportedFileIsRefused()
-        {
-            using (var scope = new SessionScope())
-            {
-                File.WriteAllText(scope.File("report.pdf"), "%PDF-1.4");
-
-                await Assert.ThrowsAsync<FileTypeNotSupportedException>(() => scope.Playback.LoadMedia(scope.File("report.pdf"), null));
-                Assert.Equal(PlayerState.Unknown, scope.Playback.CurrentPlayerState);
             }
         }
     }

@@ -93,7 +93,7 @@ namespace EVTEVO.Tests.Sessions
                         EndDate = end,
                         Location = "Room 2",
                         Type = "Hearing",
-                        Media = new List<MediaInfo> { new MediaInfo { Path = "./media", DeviceId = Guid.NewGuid() } },
+                        Media = new List<MediaInfo> { new MediaInfo { Path = @".\media", DeviceId = Guid.NewGuid() } },
                         MasterGroups = new List<MasterGroupInfo>(),
                         Events = new List<EventInfo> { Event("Opening", 1), Event("Recess", 6) }
                     }
