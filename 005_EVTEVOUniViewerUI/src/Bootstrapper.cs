@@ -49,6 +49,7 @@ public class Bootstrapper : BootstrapperBase
         MigrateConfig();
 
         HandleStartupOptions(e.Args);
+        ApplySavedTheme();
         SetDropAlignment();
 
         // Routes every Caliburn action through ActionFilterManager before the shell view is shown.
@@ -168,6 +169,19 @@ public class Bootstrapper : BootstrapperBase
         else if (settings.ReopenLastFile)
         {
             StartupInstructions.StartFilePath = settings.LastFilePath;
+        }
+    }
+
+    /// <summary>
+    /// The theme the user saved is applied before the shell is shown; an unknown or empty name
+    /// leaves the first theme.
+    /// </summary>
+    private void ApplySavedTheme()
+    {
+        var settings = _serviceProvider.GetRequiredService<IConfigProvider<UserSettings>>().GetConfig();
+        if (Enum.TryParse(settings.Theme, out Theme theme))
+        {
+            App.ChangeTheme(theme);
         }
     }
 

@@ -72,7 +72,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
         private void LoadTranscript()
         {
-            var entries = _allTranscriptEntries.OrderBy(t => t.Start).Select(entry => new TranscriptEntryDisplayModel
+            var entries = (_allTranscriptEntries ?? Enumerable.Empty<TranscriptEntry>()).OrderBy(t => t.Start).Select(entry => new TranscriptEntryDisplayModel
             {
                 DataObject = entry,
                 SessionStart = _state.Session.DataObject.StartTime

@@ -157,8 +157,8 @@ namespace EVTEVO.UniViewer.UI.PropertiesPanel
         }
 
         /// <summary>
-        /// Replays data that arrived before the view loaded; the ready flags are read here but
-        /// never set in this class.
+        /// Replays data that arrived before the view loaded; the handlers below set the ready flag
+        /// of the latest data.
         /// </summary>
         public async Task SetTabProperties()
         {
@@ -303,8 +303,19 @@ namespace EVTEVO.UniViewer.UI.PropertiesPanel
             IsFileTabSelected = true;
         }
 
-        public async Task Handle(SessionDataReady message) => await SessionDataReady();
+        public async Task Handle(SessionDataReady message)
+        {
+            IsSessionDataReady = true;
+            IsFileDataReady = false;
+            await SessionDataReady();
+        }
 
-        public void Handle(FileDataReady message) => FileDataReady(message.Model);
+        public void Handle(FileDataReady message)
+        {
+            IsFileDataReady = true;
+            IsSessionDataReady = false;
+            SingleFileDataModel = message.Model;
+            FileDataReady(message.Model);
+        }
     }
 }

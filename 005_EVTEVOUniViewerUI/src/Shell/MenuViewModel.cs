@@ -426,6 +426,7 @@ namespace EVTEVO.UniViewer.UI.Shell
       NotifyOfPropertyChange(() => IsolateChannelHotKeyActions);
 
       NotifyOfPropertyChange(() => IsSessionLoaded);
+      NotifyOfPropertyChange(() => IsSessionFile);
       NotifyOfPropertyChange(() => IsSegmentReady);
       NotifyOfPropertyChange(() => MarkInHeader);
       NotifyOfPropertyChange(() => MarkOutHeader);
@@ -457,6 +458,7 @@ namespace EVTEVO.UniViewer.UI.Shell
       NotifyOfPropertyChange(() => IsolateChannelHotKeyActions);
 
       NotifyOfPropertyChange(() => IsSessionLoaded);
+      NotifyOfPropertyChange(() => IsSessionFile);
       NotifyOfPropertyChange(() => IsSegmentReady);
       NotifyOfPropertyChange(() => MarkInHeader);
       NotifyOfPropertyChange(() => MarkOutHeader);
