@@ -34,7 +34,8 @@ namespace EVTEVO.UniViewer.UI.Shell
         IHandle<ClosePreferences>,
         IHandle<PreferencesSaved>,
         IHandle<HotKeyRegistrationFailure>,
-        IHandleWithTask<RunInstaller>
+        IHandleWithTask<RunInstaller>,
+        IHandle<CallingShutdown>
     {
         private readonly ILogger _logger;
         private readonly IEventAggregator _eventAggregator;
@@ -51,6 +52,7 @@ namespace EVTEVO.UniViewer.UI.Shell
         private IntPtr _windowHandle;
         // The window holds its message hooks weakly, so the shell keeps the hook alive.
         private HwndSourceHook _hotKeyHook;
+        private bool _isShuttingDown;
 
         public ShellViewModel(MenuViewModel menu,
                               PlaybackViewModel playback,
@@ -116,6 +118,16 @@ namespace EVTEVO.UniViewer.UI.Shell
             };
             _window.ContentRendered += Window_ContentRendered;
             _window.Closed += (sender, e) => UnregisterHotKeys();
+            // Closing the window goes the way File > Exit goes, so CallingShutdown reaches the
+            // view models and the UI audit stops; once shutdown is called, the close passes.
+            _window.Closing += async (sender, e) =>
+            {
+                if (_isShuttingDown)
+                    return;
+                _isShuttingDown = true;
+                e.Cancel = true;
+                await Menu.Shutdown();
+            };
         }
 
         /// <summary>
@@ -187,6 +199,11 @@ namespace EVTEVO.UniViewer.UI.Shell
             }
 
             _registeredHotKeys.Clear();
+        }
+
+        public void Handle(CallingShutdown message)
+        {
+            _isShuttingDown = true;
         }
 
         public void Handle(UnregisterKeys message)
