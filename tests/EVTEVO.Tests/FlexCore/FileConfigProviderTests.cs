@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using EVTEVO.Flex.Core.Config;
+using EVTEVO.UniViewer.Core.Configuration;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
@@ -8,33 +9,27 @@ namespace EVTEVO.Tests.FlexCore
 {
     public class FileConfigProviderTests
     {
-        public class Settings
-        {
-            public string Theme { get; set; }
-            public int Volume { get; set; }
-        }
-
         [Fact]
         public void SeedsFromConfigJsonBesideTheProgramThenKeepsSavedChanges()
         {
-            var seed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config.json");
-            File.WriteAllText(seed, "{ \"Theme\": \"Dark\", \"Volume\": 40 }");
+            // Config.json beside the tests is the program's seed, copied with the 005 build.
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             var settings = new ApplicationSettings { ConfigPath = Path.Combine(dir, "user", "Config.json") };
             try
             {
-                var provider = new FileConfigProvider<Settings>(NullLogger<FileConfigProvider<Settings>>.Instance, settings);
+                var provider = new FileConfigProvider<UserSettings>(NullLogger<FileConfigProvider<UserSettings>>.Instance, settings);
                 var first = provider.GetConfig();
-                Assert.Equal("Dark", first.Theme);
-                Assert.Equal(40, first.Volume);
+                Assert.Equal("Cyan", first.Theme);
+                Assert.Equal("Play", first.FootPedalConfiguration.MiddleButtonAction.ToString());
                 Assert.True(File.Exists(settings.ConfigPath));
 
-                first.Volume = 75;
+                first.Theme = "Smoke";
+                first.SelectedSkipRate = 10;
                 provider.SaveConfig(first);
 
-                var again = new FileConfigProvider<Settings>(NullLogger<FileConfigProvider<Settings>>.Instance, settings).GetConfig();
-                Assert.Equal(75, again.Volume);
-                Assert.Equal("Dark", again.Theme);
+                var again = new FileConfigProvider<UserSettings>(NullLogger<FileConfigProvider<UserSettings>>.Instance, settings).GetConfig();
+                Assert.Equal("Smoke", again.Theme);
+                Assert.Equal(10, again.SelectedSkipRate);
             }
             finally
             {
