@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using EVTEVO.Playback;
 using EVTEVO.Tests.Engine;
+using EVTEVO.Tests.Sessions;
 using EVTEVO.UniViewer;
 using Xunit;
 
@@ -18,7 +19,7 @@ namespace EVTEVO.Tests.Playback
         [Fact]
         public async Task FilePlayerPlaysTicksPausesResumesAndEndsAtEndOfFile()
         {
-            using (var scope = new PlaybackScope())
+            using (var scope = new SessionScope())
             {
                 var wav = scope.Wav("take.wav", 2.0);
                 using (var player = await scope.System.Factory.CreatePlayerAsync(wav, null))
@@ -32,7 +33,7 @@ namespace EVTEVO.Tests.Playback
 
                     await player.StartAsync();
                     Assert.Equal(PlayerState.Playing, player.State);
-                    Assert.True(await PlaybackScope.Eventually(() => ticks > 3 && position.Marker > 0.3));
+                    Assert.True(await SessionScope.Eventually(() => ticks > 3 && position.Marker > 0.3));
 
                     await pause.PauseAsync();
                     Assert.Equal(PlayerState.Paused, player.State);
@@ -43,7 +44,7 @@ namespace EVTEVO.Tests.Playback
 
                     await pause.ResumeAsync();
                     Assert.Equal(PlayerState.Playing, player.State);
-                    Assert.True(await PlaybackScope.Eventually(() => ended == 1));
+                    Assert.True(await SessionScope.Eventually(() => ended == 1));
                     Assert.Equal(PlayerState.Ready, player.State);
                     Assert.InRange(position.Marker, 1.9, 2.1);
                 }
@@ -53,7 +54,7 @@ namespace EVTEVO.Tests.Playback
         [Fact]
         public async Task FilePlayerSeeksDragsAndSkips()
         {
-            using (var scope = new PlaybackScope())
+            using (var scope = new SessionScope())
             {
                 var wav = scope.Wav("take.wav", 8.0);
                 using (var player = await scope.System.Factory.CreatePlayerAsync(wav, null))
@@ -84,7 +85,7 @@ namespace EVTEVO.Tests.Playback
         [Fact]
         public async Task PauseBeforeStartIsRefusedAndThePlayerStaysReady()
         {
-            using (var scope = new PlaybackScope())
+            using (var scope = new SessionScope())
             {
                 var wav = scope.Wav("take.wav", 1.0);
                 using (var player = await scope.System.Factory.CreatePlayerAsync(wav, null))
@@ -98,7 +99,7 @@ namespace EVTEVO.Tests.Playback
         [Fact]
         public async Task CreatingAPlayerForAMissingFileFails()
         {
-            using (var scope = new PlaybackScope())
+            using (var scope = new SessionScope())
             {
                 await Assert.ThrowsAsync<System.Runtime.InteropServices.COMException>(
                     () => scope.System.Factory.CreatePlayerAsync(scope.File("missing.wav"), null));
@@ -108,7 +109,7 @@ namespace EVTEVO.Tests.Playback
         [Fact]
         public async Task PlaybackRateTwoPlaysTheFileInAboutHalfTheTime()
         {
-            using (var scope = new PlaybackScope())
+            using (var scope = new SessionScope())
             {
                 var wav = scope.Wav("take.wav", 8.0);
                 using (var player = await scope.System.Factory.CreatePlayerAsync(wav, null))
@@ -128,7 +129,7 @@ namespace EVTEVO.Tests.Playback
         [Fact]
         public void MediaInfoGivesTheFileDuration()
         {
-            using (var scope = new PlaybackScope())
+            using (var scope = new SessionScope())
             {
                 var wav = scope.Wav("take.wav", 2.5);
                 var info = scope.System.Media.GetMediaInfoFromFile(wav);
@@ -140,7 +141,7 @@ namespace EVTEVO.Tests.Playback
         [Fact]
         public async Task MarkinMarkoutExportWritesTheSegment()
         {
-            using (var scope = new PlaybackScope())
+            using (var scope = new SessionScope())
             {
                 var wav = scope.Wav("take.wav", 4.0);
                 using (var player = await scope.System.Factory.CreatePlayerAsync(wav, null))
@@ -161,7 +162,7 @@ namespace EVTEVO.Tests.Playback
         [Fact]
         public async Task MutedChannelFallsSilentInTheLevelsAndComesBack()
         {
-            using (var scope = new PlaybackScope())
+            using (var scope = new SessionScope())
             {
                 var wav = scope.Wav("take.wav", 6.0);
                 using (var player = await scope.System.Factory.CreatePlayerAsync(wav, null))
@@ -170,13 +171,13 @@ namespace EVTEVO.Tests.Playback
                     ((IEvtevoAudioLevels)player).AudioLevels += (s, e) => levels = e.Peaks;
                     var channel = ((IEvtevoPlayerAudioChannels)player).AudioChannels[0];
                     await player.StartAsync();
-                    Assert.True(await PlaybackScope.Eventually(() => levels != null && levels[0] > 0.4f && levels[1] > 0.4f));
+                    Assert.True(await SessionScope.Eventually(() => levels != null && levels[0] > 0.4f && levels[1] > 0.4f));
 
                     await channel.Mute(true);
-                    Assert.True(await PlaybackScope.Eventually(() => levels[0] == 0f && levels[1] > 0.4f));
+                    Assert.True(await SessionScope.Eventually(() => levels[0] == 0f && levels[1] > 0.4f));
 
                     await channel.Mute(false);
-                    Assert.True(await PlaybackScope.Eventually(() => levels[0] > 0.4f));
+                    Assert.True(await SessionScope.Eventually(() => levels[0] > 0.4f));
                 }
             }
         }
@@ -184,7 +185,7 @@ namespace EVTEVO.Tests.Playback
         [Fact]
         public async Task AudioOutputDevicesAreListedAndOneIsChosen()
         {
-            using (var scope = new PlaybackScope())
+            using (var scope = new SessionScope())
             {
                 var devices = (await scope.System.Audio.DiscoverAudioDevicesAsync(false)).ToList();
                 Assert.NotEmpty(devices);
@@ -196,7 +197,7 @@ namespace EVTEVO.Tests.Playback
                     await ((IEvtevoAudioOutput)player).SetAudioOutput(devices.First());
                     await player.StartAsync();
                     var position = (IEvtevoPlayerPosition)player;
-                    Assert.True(await PlaybackScope.Eventually(() => position.Marker > 0.5));
+                    Assert.True(await SessionScope.Eventually(() => position.Marker > 0.5));
                 }
             }
         }

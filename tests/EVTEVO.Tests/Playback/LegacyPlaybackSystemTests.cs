@@ -2,6 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using EVTEVO.Factory;
 using EVTEVO.Playback;
+using EVTEVO.Tests.Sessions;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
@@ -25,7 +26,7 @@ namespace EVTEVO.Tests.Playback
         [Fact]
         public async Task CreateMonitorOnAFilePlaysItToTheEnd()
         {
-            using (var scope = new PlaybackScope())
+            using (var scope = new SessionScope())
             using (var system = new EvtevoSubsystemFactory(new StreamingApiConfiguration()).CreatePlaybackSubsystem())
             {
                 system.SetLoggerFactory(NullLoggerFactory.Instance);
@@ -35,7 +36,7 @@ namespace EVTEVO.Tests.Playback
                 {
                     monitor.Tick += (s, e) => Interlocked.Increment(ref ticks);
                     monitor.Ended += (s, e) => Interlocked.Increment(ref ended);
-                    Assert.True(await PlaybackScope.Eventually(() => ended == 1));
+                    Assert.True(await SessionScope.Eventually(() => ended == 1));
                     Assert.True(ticks > 10);
                 }
             }

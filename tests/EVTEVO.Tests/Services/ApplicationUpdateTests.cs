@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
+using EVTEVO.Tests.Sessions;
 using EVTEVO.UniViewer.Core.Entities;
 using EVTEVO.UniViewer.Core.Utilities;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -96,7 +97,7 @@ namespace EVTEVO.Tests.Services
 
                 Assert.Equal(BackgroundTaskStatus.Queued, await download.EnqueueClientUpdate(new BlobUri(signed.Uri, ""), "3.0.0"));
 
-                Assert.True(await PlaybackServiceScope.Eventually(() => !bits.EnumEVTEVOJobs().Any()));
+                Assert.True(await SessionScope.Eventually(() => !bits.EnumEVTEVOJobs().Any()));
                 Assert.False(notified);
                 Assert.False(File.Exists(PathUtilities.AutoUpdateInstallerPath("3.0.0")));
             }

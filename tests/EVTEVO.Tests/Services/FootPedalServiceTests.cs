@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using EVTEVO.Flex.Core.Config;
 using EVTEVO.Playback;
+using EVTEVO.Tests.Sessions;
 using EVTEVO.UniViewer.Core.Configuration;
 using EVTEVO.UniViewer.Core.FootPedal;
 using FootPedal.Hid;
@@ -33,7 +34,7 @@ namespace EVTEVO.Tests.Services
             return settings;
         }
 
-        private static async Task<FootPedalService> LoadAsync(PlaybackServiceScope scope, FootPedalDevice pedal, IConfigProvider<UserSettings> settings, double seconds)
+        private static async Task<FootPedalService> LoadAsync(SessionScope scope, FootPedalDevice pedal, IConfigProvider<UserSettings> settings, double seconds)
         {
             await scope.Playback.LoadMedia(scope.Wav("take.wav", seconds), null);
             var service = new FootPedalService(NullLogger<FootPedalService>.Instance, scope.Playback, settings, pedal);
@@ -46,24 +47,24 @@ namespace EVTEVO.Tests.Services
         [Fact]
         public async Task PedalPlaysWhileHeldStepsBackOnReleaseAndSkipsWhileHeld()
         {
-            using (var scope = new PlaybackServiceScope())
+            using (var scope = new SessionScope())
             using (var pedal = new FootPedalDevice())
             using (await LoadAsync(scope, pedal, Settings(), 30))
             {
                 var playback = scope.Playback;
 
                 pedal.Press(PedalButton.Middle);
-                Assert.True(await PlaybackServiceScope.Eventually(() => playback.CurrentPlayerState == PlayerState.Playing && playback.Marker > 3.0));
+                Assert.True(await SessionScope.Eventually(() => playback.CurrentPlayerState == PlayerState.Playing && playback.Marker > 3.0));
                 var beforeRelease = playback.Marker;
                 pedal.Release(PedalButton.Middle);
-                Assert.True(await PlaybackServiceScope.Eventually(() => playback.CurrentPlayerState == PlayerState.Paused && playback.Marker < beforeRelease));
+                Assert.True(await SessionScope.Eventually(() => playback.CurrentPlayerState == PlayerState.Paused && playback.Marker < beforeRelease));
                 var stepped = playback.Marker;
                 Assert.InRange(stepped, beforeRelease - 2.05, beforeRelease - 1.6);
 
                 // A tap skips once by the forward rate.
                 pedal.Press(PedalButton.Right);
                 pedal.Release(PedalButton.Right);
-                Assert.True(await PlaybackServiceScope.Eventually(() => playback.Marker > stepped + 4.9));
+                Assert.True(await SessionScope.Eventually(() => playback.Marker > stepped + 4.9));
                 await Task.Delay(1500);
                 Assert.InRange(playback.Marker, stepped + 4.9, stepped + 5.5);
 
@@ -77,14 +78,14 @@ namespace EVTEVO.Tests.Services
                 Assert.Equal(PlayerState.Paused, playback.CurrentPlayerState);
 
                 pedal.Press(PedalButton.Middle);
-                Assert.True(await PlaybackServiceScope.Eventually(() => playback.CurrentPlayerState == PlayerState.Playing && playback.Marker > beforeRewind - 5.5));
+                Assert.True(await SessionScope.Eventually(() => playback.CurrentPlayerState == PlayerState.Playing && playback.Marker > beforeRewind - 5.5));
             }
         }
 
         [Fact]
         public async Task FastForwardDoesNotSkipPastTheEndNorRewindBeforeTheStart()
         {
-            using (var scope = new PlaybackServiceScope())
+            using (var scope = new SessionScope())
             using (var pedal = new FootPedalDevice())
             using (await LoadAsync(scope, pedal, Settings(), 8))
             {
@@ -99,7 +100,7 @@ namespace EVTEVO.Tests.Services
                 pedal.Release(PedalButton.Right);
                 pedal.Press(PedalButton.Left);
                 pedal.Release(PedalButton.Left);
-                Assert.True(await PlaybackServiceScope.Eventually(() => playback.Marker < paused - 2.5));
+                Assert.True(await SessionScope.Eventually(() => playback.Marker < paused - 2.5));
                 await Task.Delay(300);
                 var rewound = playback.Marker;
                 Assert.InRange(rewound, paused - 3.1, paused - 2.5);
@@ -114,7 +115,7 @@ namespace EVTEVO.Tests.Services
         [Fact]
         public async Task RefreshConfigTakesTheButtonActionsSavedSince()
         {
-            using (var scope = new PlaybackServiceScope())
+            using (var scope = new SessionScope())
             using (var pedal = new FootPedalDevice())
             {
                 var settings = Settings();
@@ -124,7 +125,7 @@ namespace EVTEVO.Tests.Services
                     service.RefreshConfig();
 
                     pedal.Press(PedalButton.Right);
-                    Assert.True(await PlaybackServiceScope.Eventually(() => scope.Playback.CurrentPlayerState == PlayerState.Playing));
+                    Assert.True(await SessionScope.Eventually(() => scope.Playback.CurrentPlayerState == PlayerState.Playing));
                 }
             }
         }

@@ -5,8 +5,9 @@ using System.Threading.Tasks;
 using EVTEVO.Playback;
 using EVTEVO.Tests.Core;
 using EVTEVO.Tests.Engine;
-using EVTEVO.UniViewer.Core;
+using EVTEVO.Tests.Sessions;
 using EVTEVO.UniViewer.Core.Utilities.JVL;
+using EVTEVO.UniViewer.Core;
 using Renci.SshNet;
 using Xunit;
 
@@ -55,7 +56,7 @@ namespace EVTEVO.Tests.Services
                     var jvl = Path.Combine(folder.Path, "hearing.jvl");
                     JVLWriter.WriteFile(master, jvl);
 
-                    using (var scope = new PlaybackServiceScope(new GivenCredentials()))
+                    using (var scope = new SessionScope(new GivenCredentials()))
                     {
                         IEvtevoSession session = null;
                         scope.Playback.SessionDataReady += s => session = s;
@@ -70,7 +71,7 @@ namespace EVTEVO.Tests.Services
                         Assert.Equal(JvlSample.Start.AddSeconds(7), session.Media[1].EndTime);
 
                         await scope.Playback.PlayMedia();
-                        Assert.True(await PlaybackServiceScope.Eventually(() =>
+                        Assert.True(await SessionScope.Eventually(() =>
                             scope.Playback.CurrentPlayerState == PlayerState.Playing && scope.Playback.ScrubBarMarker > 0.5));
                     }
                 }

@@ -30,7 +30,7 @@ namespace EVTEVO.Tests.Sessions
         public PlaybackService Playback { get; }
         public string Folder { get; }
 
-        public SessionScope()
+        public SessionScope(ICredentialProvider credentialProvider = null)
         {
             Folder = Path.Combine(Path.GetTempPath(), "evtevo-sessions-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
@@ -38,7 +38,7 @@ namespace EVTEVO.Tests.Sessions
                 "EVTEVO.PlaybackSystem.StreamingAPI",
                 "EVTEVO.PlaybackSystem.EvtevoUniViewerSystem").Instantiate();
             System.SetLoggerFactory(NullLoggerFactory.Instance);
-            Sessions = new SessionFactory(new Notewise3SessionLoader(), new JvlSessionLoader(new JVLReader(), System, null));
+            Sessions = new SessionFactory(new Notewise3SessionLoader(), new JvlSessionLoader(new JVLReader(), System, credentialProvider));
             var transcripts = new TranscriptFactory(new TXT_TranscriptLoader(), new SMI_TranscriptLoader(), new VTT_SRT_TranscriptLoader());
             Playback = new PlaybackService(NullLogger<PlaybackService>.Instance, Sessions, System, transcripts);
         }
