@@ -218,7 +218,7 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
         }
 
         /// <summary>
-        /// Wraps each master's document in one Masters element on a shared UTF-8 stream.
+        /// Writes each master's Master element inside one Masters element on a shared UTF-8 stream.
         /// </summary>
         public static void WriteXmlList(IList<JvlPublishSession> masters, Stream stream)
         {
