@@ -2,7 +2,6 @@
 using System;
 using System.Windows;
 using System.Windows.Markup;
-using System.Windows.Media.Animation;
 
 namespace Microsoft.Xaml.Behaviors
 {
@@ -11,19 +10,15 @@ namespace Microsoft.Xaml.Behaviors
     /// object as the trigger.
     /// </summary>
     [ContentProperty("Actions")]
-    public abstract class TriggerBase : Animatable, IAttachedObject
+    public abstract class TriggerBase : AttachedObject
     {
         private static readonly DependencyPropertyKey ActionsPropertyKey =
             DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new FrameworkPropertyMetadata());
 
         public static readonly DependencyProperty ActionsProperty = ActionsPropertyKey.DependencyProperty;
 
-        private readonly Type _associatedType;
-        private DependencyObject _associatedObject;
-
-        internal TriggerBase(Type associatedType)
+        internal TriggerBase(Type associatedType) : base(associatedType)
         {
-            _associatedType = associatedType;
             // Kept in a dependency property so the actions are Freezable children of the trigger
             // and inherit its DataContext.
             SetValue(ActionsPropertyKey, new TriggerActionCollection());
@@ -31,31 +26,14 @@ namespace Microsoft.Xaml.Behaviors
 
         public TriggerActionCollection Actions => (TriggerActionCollection)GetValue(ActionsProperty);
 
-        protected DependencyObject AssociatedObject => _associatedObject;
-
-        DependencyObject IAttachedObject.AssociatedObject => _associatedObject;
-
-        public void Attach(DependencyObject dependencyObject)
+        internal override void AttachChildren(DependencyObject dependencyObject)
         {
-            if (dependencyObject == _associatedObject)
-                return;
-            if (_associatedObject != null)
-                throw new InvalidOperationException("The trigger is already attached to another object.");
-            if (dependencyObject != null && !_associatedType.IsInstanceOfType(dependencyObject))
-                throw new InvalidOperationException($"{GetType().Name} can only be attached to a {_associatedType.Name}.");
-
-            _associatedObject = dependencyObject;
             Actions.Attach(dependencyObject);
-            OnAttached();
         }
 
-        public void Detach()
+        internal override void DetachChildren()
         {
-            if (_associatedObject == null)
-                return;
-            OnDetaching();
             Actions.Detach();
-            _associatedObject = null;
         }
 
         /// <summary>
@@ -67,19 +45,6 @@ namespace Microsoft.Xaml.Behaviors
             {
                 action.CallInvoke(parameter);
             }
-        }
-
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
-        {
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return (Freezable)Activator.CreateInstance(GetType());
         }
     }
 
