@@ -24,8 +24,10 @@ namespace EVTEVO.StreamingAPI.MFormats
         public GraphManagerTaskQueue() : base()
         {
             // The thread is started in the constructor, so the queue is consuming before the
-            // scheduler is handed out.
-            TaskRunner = new Thread(() => Runner(TokenSource.Token))
+            // scheduler is handed out. The token is captured before it starts, so an early Dispose
+            // cannot dispose the source first.
+            var token = TokenSource.Token;
+            TaskRunner = new Thread(() => Runner(token))
             {
                 Name = "GraphManagerTaskQueue",
                 Priority = ThreadPriority.Normal
@@ -106,7 +108,7 @@ namespace EVTEVO.StreamingAPI.MFormats
                 return;
             _isDisposed = true;
             TaskQueue.CompleteAdding();
-            // The token was captured when the thread started; disposing the source here does not
+            // The token was captured before the thread started; disposing the source here does not
             // cancel the loop.
             TokenSource.Dispose();
         }

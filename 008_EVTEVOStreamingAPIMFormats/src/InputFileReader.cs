@@ -209,8 +209,8 @@ namespace EVTEVO.StreamingAPI.MFormats
                 return new CoreMFormatsNullFrame();
             }
 
-            // A pending seek is read by time once; after that frames are read in order and
-            // counted.
+            // A pending seek is read by time once; after that frames are read in order. Every
+            // frame read is counted.
             var frame = _Position.IsNewPosition
                 ? GetFrameByTime()
                 : GetNextFrame();
@@ -238,6 +238,7 @@ namespace EVTEVO.StreamingAPI.MFormats
         {
             var position = _Position.NewPosition;
             _mfReader.SourceFrameGetByTime(position, -1L, out var frame, "");
+            _Position.IncrementPosition(frame);
             return frame;
         }
 

@@ -608,8 +608,8 @@ namespace EVTEVO.WpfControls.AudioBar.Controls
 
                 double transformFrame = FrameCoefficient * (frame - FirstFrameDisplayed + offset);
                 // Resume markers start at the break, while other markers end at it, being shifted
-                // left by the width.
-                Canvas.SetLeft(element, element.IsResume ? transformFrame : transformFrame - ActualWidth);
+                // left by the marker's width.
+                Canvas.SetLeft(element, element.IsResume ? transformFrame : transformFrame - element.ActualWidth);
                 prevMarkers.Remove(element);
             }
 

@@ -4,6 +4,7 @@ using EVTEVO.UniViewer.Core.Exceptions;
 using EVTEVO.UniViewer.Core.Utilities;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -109,13 +110,13 @@ namespace EVTEVO.UniViewer.Core.SessionLoaders
 		private static DateTime GetFileNameTime(FileSystemInfo media, IEnumerable<SessionMediaItem> sessionMediaEntities)
 		{
 			var extractedDateStr = media.Name
-				.Replace(media.Extension, string.Empty)
-				.Replace("_", "T")
-				.Replace(".", ":");
+				.Replace(media.Extension, string.Empty);
 
 			var mediaStartTime = sessionMediaEntities.First().StartTimeString;
 			var tzAdjustment = Convert.ToDouble(mediaStartTime.Substring(mediaStartTime.Length - 6, 3));
-			var extractedDate = DateTime.Parse(extractedDateStr);
+			// Recorded media are named to the second, segments the viewer saves to the millisecond.
+			var extractedDate = DateTime.ParseExact(extractedDateStr, new[] { "yyyy-MM-dd_HH.mm.ss.fff", "yyyy-MM-dd_HH.mm.ss" },
+				new CultureInfo("en-US"), DateTimeStyles.None);
 			//The extracted date is in UTC but the unit of time does not know this and so will attempt to assume
 			//it is whatever the local timezone is and do the math. Rather than change to a UTC datetime no set time
 			//which is the intention of this code base and would require a refacting of the underlying audio playback library

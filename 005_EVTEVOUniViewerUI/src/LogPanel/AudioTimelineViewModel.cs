@@ -79,7 +79,9 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
         public async Task MarkInMarkOutPlay()
         {
-            await _playbackService.PlayMedia(_state.MarkInMarker);
+            // Notewise and JVL sessions start at the session position, which counts pauses.
+            var isSession = (_state.Session.SessionType == SessionType.Notewise3) || (_state.Session.SessionType == SessionType.JVL);
+            await _playbackService.PlayMedia(isSession ? _state.MarkInMarkerWithPauses : _state.MarkInMarker);
             // Subscribed after playback starts; every Tick then checks for the out marker until
             // the handler removes itself.
             _playbackService.Tick += _playSegmentHandler;
@@ -95,7 +97,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
                 // the scrub bar position.
                 if ((_state.Session.SessionType == SessionType.Notewise3) || (_state.Session.SessionType == SessionType.JVL))
                 {
-                    if (_state.MarkOutMarker <= _playbackService.SessionMarker)
+                    if (_state.MarkOutMarkerWithPauses <= _playbackService.SessionMarker)
                     {
                         // Unsubscribing before pausing means later ticks stop checking, and the
                         // next MarkInMarkOutPlay starts with a single subscription.

@@ -211,7 +211,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
                     SegmentAudioBlocks(notewiseSession);
 
                     //Publish Notewise 3.0 Session Jason
-                    notewiseSession.StartTime = _state.SessionMarkInTimeStamp;
+                    notewiseSession.StartTime = _state.SessionMarkInTimeStampWithPause;
                     notewiseSession.EndTime = _state.SessionMarkOutTimeStampWithPause;
                     notewiseSession.Name = fileName;
                     notewiseSession.Media = await ResetNWMediaFiles(newFilesSaved.ToArray(), notewiseSession, fileName);
@@ -264,9 +264,9 @@ namespace EVTEVO.UniViewer.UI.LogPanel
             // Marks are in seconds and audio block positions are in frames at 30 per second, so a
             // mark-in of 10 s gives a shift of 300 frames.
             double stampShift = _state.MarkInMarkerWithPauses * 30d; //Audio Block StartPosition and EndPosition are in frames (30 frames per second)
-            // This is the mark-out in frames and is used as the upper bound after shifting. A
-            // mark-out of 40 s gives 1200.
-            double timemarkers = _state.MarkOutMarkerWithPauses * 30d;
+            // This is the segment's length in frames and is used as the upper bound after shifting.
+            // A mark-in of 10 s and a mark-out of 40 s give 900.
+            double timemarkers = (_state.MarkOutMarkerWithPauses - _state.MarkInMarkerWithPauses) * 30d;
 
             foreach (var audioChannel in publishSession.AudioChannels)
             {
@@ -275,7 +275,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
                 foreach (var audioBlock in audioChannel.AudioBlocks)
                 {
                     // A block that starts inside the segment is shifted back by the mark-in, and
-                    // its end is clamped to the mark-out bound.
+                    // its end is clamped to the segment's length.
                     if (audioBlock.StartPosition - stampShift > 0 && audioBlock.StartPosition - stampShift < timemarkers)
                     {
                         audioBlock.StartPosition = (uint)(audioBlock.StartPosition - stampShift);
@@ -317,7 +317,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
                 if (i == 0)
                 {
                     // The first saved media starts at the session mark-in time.
-                    newMediaItem.StartTime = _state.SessionMarkInTimeStamp;
+                    newMediaItem.StartTime = _state.SessionMarkInTimeStampWithPause;
                 }
                 else
                 {

@@ -21,7 +21,8 @@ namespace EVTEVO.Tests.Sessions
 
         /// <summary>
         /// Writes a log whose takes (seconds after Start, length) lie in ./media, each named by its
-        /// UTC start as the recorder names them.
+        /// UTC start as the recorder names them, or to the millisecond as the viewer names a saved
+        /// segment.
         /// </summary>
         private static string WriteLog(SessionScope scope, params (double At, double Seconds)[] takes)
         {
@@ -40,7 +41,8 @@ namespace EVTEVO.Tests.Sessions
             };
             foreach (var take in takes)
             {
-                var name = Start.AddSeconds(take.At).ToUniversalTime().ToString("yyyy-MM-dd_HH.mm.ss", CultureInfo.InvariantCulture) + ".wav";
+                var format = take.At % 1 == 0 ? "yyyy-MM-dd_HH.mm.ss" : "yyyy-MM-dd_HH.mm.ss.fff";
+                var name = Start.AddSeconds(take.At).ToUniversalTime().ToString(format, CultureInfo.InvariantCulture) + ".wav";
                 scope.Wav(Path.Combine("media", name), take.Seconds);
                 log.Media.Add(new SessionMediaItem { Path = "media/" + name, StartTime = Start.AddSeconds(take.At), Duration = (decimal)take.Seconds });
             }
@@ -89,6 +91,20 @@ namespace EVTEVO.Tests.Sessions
 
                 Assert.Equal(new[] { 0, 2, 4, 6 }, session.Media.Select(m => (int)(m.StartTime - Start).TotalSeconds));
                 Assert.Equal(new[] { 0.5, 2.5, 4.5, 6.5 }, session.Media.Select(m => (m.EndTime - Start).TotalSeconds));
+            }
+        }
+
+        [Fact]
+        public async Task ASegmentSavedToTheMillisecondLoadsWithItsTake()
+        {
+            using (var scope = new SessionScope())
+            {
+                IEvtevoSession session = null;
+                scope.Playback.SessionDataReady += s => session = s;
+
+                await scope.Playback.LoadMedia(WriteLog(scope, (6.5, 1.0)), null);
+
+                Assert.Equal(Start.AddSeconds(6.5), Assert.Single(session.Media).StartTime);
             }
         }
     }

@@ -37,7 +37,7 @@ namespace EVTEVO.Tests.Sessions
                 await scope.Playback.PlayMedia();
                 Assert.Equal(PlayerState.Playing, scope.Playback.CurrentPlayerState);
                 Assert.True(await SessionScope.Eventually(() => ended == 1));
-                Assert.InRange(scope.Playback.ScrubBarMarker, 1.4, 1.6);
+                Assert.Equal(info.Duration.TotalSeconds, scope.Playback.ScrubBarMarker, 3);
             }
         }
     }

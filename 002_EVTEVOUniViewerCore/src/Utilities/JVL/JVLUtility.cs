@@ -19,13 +19,11 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
         }
 
         /// <summary>
-        /// Works on a copy, so the given session is left as it is. Assumes at least one session
-        /// survives the trim and that its Media list is not null; otherwise indexing Sessions[0] or
-        /// Media throws.
+        /// Assumes at least one session survives the trim and that its Media list is not null;
+        /// otherwise indexing Sessions[0] or Media throws.
         /// </summary>
         public void CutJVL(JvlPublishSession masterInfo, string newFilePath, DateTime? startTime, DateTime? endTime)
         {
-            masterInfo = masterInfo.Clone();
             AdjustSegmentedTimestamps(ref masterInfo, startTime, endTime);
 
             if (masterInfo.Sessions[0].Media.Count == 0)
