@@ -201,10 +201,12 @@ namespace EVTEVO.UniViewer.UI.Preferences
         {
             foreach (var hotkey in HotkeyPreferenceVM.PlaybackHotKeyActions)
             {
-                // Unlike the channel keys, a null string throws here, so every playback action
-                // must have a key.
-                string[] keySplit = hotkey.HotKeyString.Split('+');
-                if(char.IsDigit(keySplit[1].First()))
+                // As with the channel keys, a null string means no key is bound; it is stored as
+                // just the ID.
+                string[] keySplit = hotkey.HotKeyString?.Split('+');
+                if (keySplit == null)
+                    hotkey.HotKeyString = hotkey.HotKeyID.ToString();
+                else if(char.IsDigit(keySplit[1].First()))
                     hotkey.HotKeyString = keySplit[0] + "+D" + keySplit[1] + "+" + hotkey.HotKeyID;
                 else
                     hotkey.HotKeyString = hotkey.HotKeyString + "+" + hotkey.HotKeyID;

@@ -337,6 +337,7 @@ namespace EVTEVO.UniViewer.UI.Shell
 
     public void Handle(LaunchSession message)
     {
+      IsCloseEnabled = true;
       SaveRecentFile(message.Session.FilePath);
     }
 
