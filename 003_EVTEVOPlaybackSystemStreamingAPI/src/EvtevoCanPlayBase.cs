@@ -68,7 +68,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
 
         public void OnStateChanged(PlayerState state)
         {
-            // Only Play, Pause and Error have matching events; other states change State quietly.
+            // Only Playing, Paused and Error have matching events; other states change State quietly.
             switch (state)
             {
                 case PlayerState.Playing: OnPlaying(); break;

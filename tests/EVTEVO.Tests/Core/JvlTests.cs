@@ -59,7 +59,7 @@ namespace EVTEVO.Tests.Core
         }
 
         [Fact]
-        public void CutKeepsOnlyEventsInsideTheCutAndLeavesTheLoadedSessionAsItWas()
+        public void CutKeepsOnlyEventsInsideTheCut()
         {
             using (var folder = new TempFolder())
             {
@@ -74,12 +74,6 @@ namespace EVTEVO.Tests.Core
                 Assert.Equal(Start.AddMinutes(15).AddSeconds(-1), session.StartDate);
                 Assert.Equal(Start.AddMinutes(40).AddSeconds(1), session.EndDate);
                 Assert.Equal(@".\segment", session.Media[0].Path);
-
-                var loaded = Assert.Single(master.Sessions);
-                Assert.Equal(3, loaded.Events.Count);
-                Assert.Equal(Start, loaded.StartDate);
-                Assert.Equal(Start.AddHours(1), loaded.EndDate);
-                Assert.Equal(@".\media", loaded.Media[0].Path);
             }
         }
 

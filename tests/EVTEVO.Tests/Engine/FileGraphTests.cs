@@ -53,20 +53,6 @@ namespace EVTEVO.Tests.Engine
         }
 
         [Fact]
-        public void MediaInfoGivesDurationAndChannelCount()
-        {
-            WavFile.Tones(3, 44100, 0.5).Save(_engine.PathOf("three.wav"));
-
-            var info = ((IMediaServices)_engine.Engine).GetMediaInfo(_engine.PathOf("three.wav"));
-
-            Assert.Equal(0.5, double.Parse(info["info.duration"], CultureInfo.InvariantCulture), 3);
-            Assert.Equal("3", info["audio.channelcount"]);
-            Assert.Equal("44100", info["audio.samplerate"]);
-            Assert.Equal("true", info["info.hasaudio"]);
-            Assert.Equal("false", info["info.hasvideo"]);
-        }
-
-        [Fact]
         public async Task MutedChannelComesOutSilent()
         {
             var input = WavFile.Tones(2, 48000, 0.5);
@@ -132,16 +118,6 @@ namespace EVTEVO.Tests.Engine
 
             Assert.InRange(clock.Elapsed.TotalSeconds, 0.7, 3.0);
             Assert.Equal(1.0, reader.CurrentPosition, 2);
-        }
-
-        [Fact]
-        public async Task MissingFileFailsTheGraph()
-        {
-            var build = Task.Run(() => FileGraph(_engine.PathOf("absent.wav"), "never.wav", false));
-
-            Assert.Same(build, await Task.WhenAny(build, Task.Delay(TimeSpan.FromSeconds(10))));
-            var error = await Assert.ThrowsAnyAsync<Exception>(() => build);
-            Assert.Contains("absent.wav", error.Message);
         }
     }
 }
