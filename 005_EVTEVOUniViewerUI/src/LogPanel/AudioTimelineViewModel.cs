@@ -41,6 +41,8 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
         public AudioBlockPlayer AudioBlockPlayer { get; private set; }
 
+        private bool IsSessionFile => (_state.Session.SessionType == SessionType.Notewise3) || (_state.Session.SessionType == SessionType.JVL);
+
         public Task NextBlock()
         {
             AudioBlockPlayer.NextBlock();
@@ -80,8 +82,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
         public async Task MarkInMarkOutPlay()
         {
             // Notewise and JVL sessions start at the session position, which counts pauses.
-            var isSession = (_state.Session.SessionType == SessionType.Notewise3) || (_state.Session.SessionType == SessionType.JVL);
-            await _playbackService.PlayMedia(isSession ? _state.MarkInMarkerWithPauses : _state.MarkInMarker);
+            await _playbackService.PlayMedia(IsSessionFile ? _state.MarkInMarkerWithPauses : _state.MarkInMarker);
             // Subscribed after playback starts; every Tick then checks for the out marker until
             // the handler removes itself.
             _playbackService.Tick += _playSegmentHandler;
@@ -95,7 +96,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
             {
                 // Notewise and JVL sessions compare against the session marker, other types against
                 // the scrub bar position.
-                if ((_state.Session.SessionType == SessionType.Notewise3) || (_state.Session.SessionType == SessionType.JVL))
+                if (IsSessionFile)
                 {
                     if (_state.MarkOutMarkerWithPauses <= _playbackService.SessionMarker)
                     {
