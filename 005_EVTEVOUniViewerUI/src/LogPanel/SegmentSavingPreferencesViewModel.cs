@@ -284,7 +284,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
                     else if (audioBlock.EndPosition - stampShift > 0 && audioBlock.StartPosition - stampShift < 0)
                     {
                         audioBlock.StartPosition = 0;
-                        audioBlock.EndPosition = (uint)(audioBlock.EndPosition - stampShift);
+                        audioBlock.EndPosition = audioBlock.EndPosition - stampShift <= timemarkers ? (uint)(audioBlock.EndPosition - stampShift) : (uint)(timemarkers);
                     }
                     else
                     {
@@ -305,8 +305,11 @@ namespace EVTEVO.UniViewer.UI.LogPanel
         {
             var newMediaItems = new List<SessionMediaItem>();
 
-            // Original media is indexed by the same position, so this assumes the saved files keep
-            // the original order and count.
+            // The saved files begin with the original media that holds the mark-in, the first one
+            // that ends after it, and follow the original order from there.
+            var originalMedia = publishSession.Media.OrderBy(m => m.StartTime).ToList();
+            var firstSavedIndex = originalMedia.TakeWhile(m => m.StartTime.AddSeconds((double)m.Duration) <= _state.SessionMarkInTimeStampWithPause).Count();
+
             for (var i = 0; i < newFilesSaved.Count(); i++)
             {
                 var newMediaItem = new SessionMediaItem();
@@ -323,10 +326,10 @@ namespace EVTEVO.UniViewer.UI.LogPanel
                 {
                     // This is where the original previous media ended: its start plus its
                     // duration.
-                    var oldPreviousMediaDuration = publishSession.Media[i - 1].StartTime.AddSeconds((double)publishSession.Media[i - 1].Duration);
+                    var oldPreviousMediaDuration = originalMedia[firstSavedIndex + i - 1].StartTime.AddSeconds((double)originalMedia[firstSavedIndex + i - 1].Duration);
                     // This is the gap the original timeline had between this media and the one
                     // before it. The gap is kept in the new timeline.
-                    var oldTimeSpanBetweenMedia = publishSession.Media[i].StartTime - oldPreviousMediaDuration;
+                    var oldTimeSpanBetweenMedia = originalMedia[firstSavedIndex + i].StartTime - oldPreviousMediaDuration;
 
                     // Each new start is the previous new item's end plus the old gap. For example,
                     // if the previous item starts at 12:00:00, lasts 60 s, and the old gap was 5
