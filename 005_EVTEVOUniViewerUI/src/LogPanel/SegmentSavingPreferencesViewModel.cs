@@ -319,8 +319,11 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
                 if (i == 0)
                 {
-                    // The first saved media starts at the session mark-in time.
-                    newMediaItem.StartTime = _state.SessionMarkInTimeStampWithPause;
+                    // The first saved media starts at the session mark-in time, or where the
+                    // original media that holds the mark-in starts when the mark-in lies in the
+                    // gap before it.
+                    var firstMediaStart = originalMedia[firstSavedIndex].StartTime;
+                    newMediaItem.StartTime = firstMediaStart > _state.SessionMarkInTimeStampWithPause ? firstMediaStart : _state.SessionMarkInTimeStampWithPause;
                 }
                 else
                 {
