@@ -111,9 +111,9 @@ namespace EVTEVO.WpfControls.AudioBar
                     if (AllowedVariables.Contains(c))
                     {
                         int index = Array.IndexOf(AllowedVariables, c);
-                        // The value is formatted and later parsed with the current culture, so the
-                        // two steps must agree on the decimal separator.
-                        expression[i] = values[index].ToString();
+                        // The value is formatted and later parsed with the invariant culture, so the
+                        // two steps agree on the decimal separator.
+                        expression[i] = values[index].ToString(CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -191,20 +191,20 @@ namespace EVTEVO.WpfControls.AudioBar
                     stack.Push(result);
                 }
             }
-            return double.Parse(stack.Pop());
+            return double.Parse(stack.Pop(), CultureInfo.InvariantCulture);
         }
 
         private static string Evaluate(string operand1, string operand2, string token)
         {
-            var a = double.Parse(operand1);
-            var b = double.Parse(operand2);
+            var a = double.Parse(operand1, CultureInfo.InvariantCulture);
+            var b = double.Parse(operand2, CultureInfo.InvariantCulture);
             switch(token.First())
             {
-                case '+': return (b + a).ToString();
-                case '-': return (b - a).ToString();
-                case '*': return (b * a).ToString();
+                case '+': return (b + a).ToString(CultureInfo.InvariantCulture);
+                case '-': return (b - a).ToString(CultureInfo.InvariantCulture);
+                case '*': return (b * a).ToString(CultureInfo.InvariantCulture);
                 // Division by zero gives infinity or NaN, not an exception.
-                case '/': return (b / a).ToString();
+                case '/': return (b / a).ToString(CultureInfo.InvariantCulture);
             }
             throw new ArgumentException($"{token} not a valid operator.", nameof(token));
         }
@@ -217,7 +217,7 @@ namespace EVTEVO.WpfControls.AudioBar
 
         private static bool IsNumber(string val)
         {
-            return double.TryParse(val, out double _);
+            return double.TryParse(val, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double _);
         }
 
         private static bool IsLeftBracket(string val)
