@@ -38,6 +38,10 @@ namespace EVTEVO.Publishing.JVL
                 }
                 reader.ReadEndElement();
             }
+            else
+            {
+                reader.Read();
+            }
         }
 
         public void WriteXml(System.Xml.XmlWriter writer)
