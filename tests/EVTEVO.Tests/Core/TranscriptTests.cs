@@ -20,15 +20,18 @@ namespace EVTEVO.Tests.Core
                     "enCaption 1.0\n" +
                     "00:00:01:500\t00:00:04:000\tThe hearing is open.\n" +
                     "\n" +
-                    "01:02:03:0\t01:02:09:250\tThank you.\n");
+                    "01:02:03:0\t01:02:09:250\tThank you.\n" +
+                    "01:02:10:5\t01:02:12:75\tA fraction of one or two digits.\n");
 
                 var transcript = Factory().LoadTranscript(folder.Path);
 
-                Assert.Equal(2, transcript.Data.Count);
+                Assert.Equal(3, transcript.Data.Count);
                 Assert.Equal(new TimeSpan(0, 0, 0, 1, 500), transcript.Data[0].Start);
                 Assert.Equal(TimeSpan.FromSeconds(4), transcript.Data[0].End);
                 Assert.Equal("The hearing is open.", transcript.Data[0].Content);
                 Assert.Equal(new TimeSpan(0, 1, 2, 9, 250), transcript.Data[1].End);
+                Assert.Equal(new TimeSpan(0, 1, 2, 10, 500), transcript.Data[2].Start);
+                Assert.Equal(new TimeSpan(0, 1, 2, 12, 750), transcript.Data[2].End);
             }
         }
 
