@@ -27,6 +27,7 @@ namespace EVTEVO.UniViewer.Core.UIAudit
         /// </summary>
         private readonly CacheRequest _cacheRequest = new CacheRequest();
         private readonly List<UIAuditCommand> _commands = new List<UIAuditCommand>();
+        private readonly Object _commandsLock = new Object();
         private AutomationElement _applicationWindow;
         private List<UIAuditScript> _scripts;
         private DateTime _fileDialogDumpTime;
@@ -218,7 +219,8 @@ namespace EVTEVO.UniViewer.Core.UIAudit
                 // This one watches new windows under the desktop root instead of descendants of
                 // the application window, so NewWindowHandler can attach to windows that open
                 // later.
-                Automation.AddAutomationEventHandler(WindowPattern.WindowOpenedEvent, AutomationElement.RootElement, TreeScope.Children, NewWindowHandler);
+                if (applicationWindow == _applicationWindow)
+                    Automation.AddAutomationEventHandler(WindowPattern.WindowOpenedEvent, AutomationElement.RootElement, TreeScope.Children, NewWindowHandler);
             }
         }
 
@@ -245,8 +247,8 @@ namespace EVTEVO.UniViewer.Core.UIAudit
 
         /// <summary>
         /// Returns false to drop a command. It drops the same command repeated within 120 ms (300
-        /// ms for Expand), a Select repeated on the control just selected, and any command on a
-        /// control whose latest Collapse comes after its latest Expand.
+        /// ms for Expand), a Select repeated on the control just selected, and any command other
+        /// than Expand on a control whose latest Collapse comes after its latest Expand.
         /// </summary>
         private Boolean CheckForRepeat(UIAuditCommand command)
         {
@@ -276,7 +278,7 @@ namespace EVTEVO.UniViewer.Core.UIAudit
                                                                            tempCommand.ControlPattern == ControlPatternType.Expand);
                 // FindLastIndex returns -1 when nothing matches, so a control that was never
                 // expanded but has a Collapse is also dropped.
-                if (indexCollapse > indexExpand)
+                if (command.ControlPattern != ControlPatternType.Expand && indexCollapse > indexExpand)
                     return false;
             }
             return true;
@@ -325,10 +327,13 @@ namespace EVTEVO.UniViewer.Core.UIAudit
         private void LogCommandWithChecks(UIAuditCommand command)
         {
             while (_pauseLogCommand);
-            if (_commands.Any())
-                if (!CheckForFileDialogDump(command) || !CheckForRepeat(command) || !CheckForSwitch(command))
-                    return;
-            LogCommand(command);
+            lock (_commandsLock)
+            {
+                if (_commands.Any())
+                    if (!CheckForFileDialogDump(command) || !CheckForRepeat(command) || !CheckForSwitch(command))
+                        return;
+                LogCommand(command);
+            }
         }
 
         /// <summary>
@@ -339,6 +344,7 @@ namespace EVTEVO.UniViewer.Core.UIAudit
         /// </summary>
         public void OpenFileHandler(Boolean fileOpened, String filePath)
         {
+            Monitor.Enter(_commandsLock);
             _pauseLogCommand = true;
             Int32 index = _commands.FindLastIndex(command => command.ControlAutoID == "MainMenu" &&
                                                              command.ControlName == String.Empty &&
@@ -404,6 +410,7 @@ namespace EVTEVO.UniViewer.Core.UIAudit
                 _logger.LogInformation(newCommand.ToString());
             }
             _pauseLogCommand = false;
+            Monitor.Exit(_commandsLock);
         }
 
         /// <summary>
@@ -422,6 +429,8 @@ namespace EVTEVO.UniViewer.Core.UIAudit
             _cacheRequest.Add(AutomationElement.ControlTypeProperty);
             _cacheRequest.Add(AutomationElement.IsSelectionItemPatternAvailableProperty);
             _cacheRequest.Add(ScrollPattern.Pattern);
+            _cacheRequest.Add(ScrollPattern.HorizontalScrollPercentProperty);
+            _cacheRequest.Add(ScrollPattern.VerticalScrollPercentProperty);
             AddEventHandlers(_applicationWindow);
             _logger.LogInformation(DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffffff") + " | Session Started");
         }
