@@ -41,8 +41,8 @@ namespace EVTEVO.UniViewer.Core.Utilities
                 }
             } while (continuationToken != null);
 
-            // With no blobs FirstOrDefault gives null and ToString throws.
-            var latest = versions.OrderByDescending(v => v).FirstOrDefault().ToString();
+            // With no blobs FirstOrDefault gives null and the version is left null.
+            var latest = versions.OrderByDescending(v => v).FirstOrDefault()?.ToString();
 
             return new GetLatestUIClientVersionResponse()
             {

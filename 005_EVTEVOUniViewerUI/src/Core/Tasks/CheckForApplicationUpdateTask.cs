@@ -36,6 +36,9 @@ namespace EVTEVO.UniViewer.UI.Core.Tasks
 
             var latestVersionResult = await _applicationService.GetLatestUIClientVersion();
             var serverVersion = latestVersionResult.Version;
+            // Storage with no versions gives none, and then nothing below applies.
+            if (serverVersion == null)
+                return;
             // The installer path is built even when the server version is not parseable, so no
             // branch below runs for it.
             var filePath = AutoUpdateInstallerPath(serverVersion);
