@@ -480,7 +480,7 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
             {
                 jvl.Sessions[0].Media = new List<MediaInfo>();
                 var media = caseRecord.Element("media");
-                    if (media.HasElements)
+                    if (media != null && media.HasElements)
                     {
                         // A single MediaInfo collects every mediaFile as a segment; its Path is
                         // overwritten on each pass, so the last file's folder wins.
