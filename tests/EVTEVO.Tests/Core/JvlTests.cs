@@ -78,6 +78,21 @@ namespace EVTEVO.Tests.Core
         }
 
         [Fact]
+        public void CutWithNoEndKeepsEverythingFromTheStart()
+        {
+            using (var folder = new TempFolder())
+            {
+                var newPath = Path.Combine(folder.Path, "segment");
+
+                new JVLUtility(new JVLReader()).CutJVL(JvlSample.Master(), newPath, Start.AddMinutes(15), null);
+                var session = Assert.Single(new JVLReader().ReadFile(newPath + ".jvl").Sessions);
+
+                Assert.Equal(new[] { "Witness sworn", "Recess" }, session.Events.Select(e => e.Name));
+                Assert.Equal(Start.AddHours(1), session.EndDate);
+            }
+        }
+
+        [Fact]
         public void CutOfAFileOutsideEverySessionThrowsAndWritesNothing()
         {
             using (var folder = new TempFolder())

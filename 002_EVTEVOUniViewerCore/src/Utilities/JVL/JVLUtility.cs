@@ -67,8 +67,8 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
                 backDateStart = startTime.Value.AddMilliseconds(-1000);
             }
 
-            // A null endTime skips the padding, and backDateEnd then stays null, so every session
-            // is dropped below.
+            // A null endTime skips the padding, and backDateEnd then stays null, so the window
+            // has no upper bound below.
             if (endTime < DateTime.MaxValue.AddMilliseconds(-1000))
             {
                 backDateEnd = endTime.Value.AddMilliseconds(1000);
@@ -78,8 +78,8 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
             {
                 //Determine if the session is completely outside of the selection, skip if it is
                 if (session.EndDate < backDateStart) continue;
-                // A null end bound excludes the session rather than leaving it open-ended.
-                if (backDateEnd == null || session.StartDate > backDateEnd) continue;
+                // A null end bound leaves the session open-ended rather than excluding it.
+                if (backDateEnd != null && session.StartDate > backDateEnd) continue;
 
                 //Adjust session start and end time
                 if (backDateStart > session.StartDate)
@@ -98,7 +98,7 @@ namespace EVTEVO.UniViewer.Core.Utilities.JVL
                     // Both bounds are inclusive: an event stamped exactly at the padded start or
                     // end is kept.
                     if (backDateStart > evnt.TimeStamp) continue;
-                    if (backDateEnd == null || backDateEnd < evnt.TimeStamp) continue;
+                    if (backDateEnd != null && backDateEnd < evnt.TimeStamp) continue;
                     events.Add(evnt);
                 }
                 session.Events = events;
