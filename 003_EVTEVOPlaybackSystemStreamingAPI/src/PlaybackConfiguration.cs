@@ -30,9 +30,17 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
       Task.Run(() =>
       {
         // Falls back to the empty list when the engine cannot list sink devices.
-        _audioSinks = ((_engine as IConfigureSinkAudioDevices)?.GetSinkAudioDeviceNames() ?? _audioSinks);
-        _configTcs.TrySetResult(_audioSinks);
-        _audioSinks.ForEach(x => Log.LogInformation("Audio sink: " + x));
+        try
+        {
+          _audioSinks = ((_engine as IConfigureSinkAudioDevices)?.GetSinkAudioDeviceNames() ?? _audioSinks);
+          _configTcs.TrySetResult(_audioSinks);
+          _audioSinks.ForEach(x => Log.LogInformation("Audio sink: " + x));
+        }
+        catch (System.Exception ex)
+        {
+          Log.LogError(ex, "Listing audio sink devices failed");
+          _configTcs.TrySetResult(_audioSinks);
+        }
       });
     }
     public string AudioOutput { get; set; }
