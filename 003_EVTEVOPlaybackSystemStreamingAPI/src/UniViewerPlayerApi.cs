@@ -41,6 +41,14 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
 			CanPosition = api;
 			GlobalControls = api;
 			PlayerEvents = api;
+			PlayerPosition = api;
+			CanTick = api;
+			Audio = api;
+			AudioOutput = api;
+			PlayRate = api;
+			AudioLevelsEvents = api;
+			MarkinMarkout = api as IEvtevoMediaMarkinMarkout ?? new EvtevoMediaMarkinMarkout();
+			D3DRenderable = api;
 			CanDispose = api;
 		}
 
