@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using EVTEVO.UniViewer;
 
 namespace EVTEVO.PlaybackSystem.StreamingAPI
@@ -48,11 +49,11 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
 		}
 
 		/// <summary>
-		/// Parsed with the current culture, so a value like "1.5" depends on the decimal separator.
+		/// Parsed with the invariant culture, so a value like "1.5" always uses a dot as decimal separator.
 		/// </summary>
 		public double GetDouble(string key)
 		{
-            if (!double.TryParse(GetString(key), out var value)) 
+            if (!double.TryParse(GetString(key), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var value)) 
                 value = 0.0;
             return value;
 		}
