@@ -135,16 +135,21 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
             var start = Session.MediaSecondsFromMarker(markin);
             var end = Session.MediaSecondsFromMarker(markout);
             var dstFname = this.FilenameFrom(markin, src, folder);
-            // The bool result of the save function is not checked; the destination name is
-            // returned either way.
-            await FnSaveSegment(src, dstFname, start, end).ConfigureAwait(false);
+            // The destination name is returned only when the save function reports success.
+            if (!await FnSaveSegment(src, dstFname, start, end).ConfigureAwait(false))
+            {
+                throw new IOException($"Failed to save segment to {dstFname}");
+            }
             return dstFname;
         }
         private async Task<string> TransformLastFile(string src, string folder, DateTime startTime, double markout)
         {
             var dstFname = FilenameFrom(src, folder, startTime);
             var seconds = Session.MediaSecondsFromMarker(markout);
-            await FnSaveSegment(src, dstFname, 0.0, seconds).ConfigureAwait(false);
+            if (!await FnSaveSegment(src, dstFname, 0.0, seconds).ConfigureAwait(false))
+            {
+                throw new IOException($"Failed to save segment to {dstFname}");
+            }
             return dstFname;
         }
 
