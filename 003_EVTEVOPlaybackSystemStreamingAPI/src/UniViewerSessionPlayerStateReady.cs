@@ -31,35 +31,35 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         }
 
         /// <summary>
-        /// If the Ready call throws, the player stays in the busy state, because the switch back to
-        /// Ready is skipped.
+        /// If the Ready call throws, the player still returns to the Ready state, because the switch
+        /// back to Ready runs in a finally block.
         /// </summary>
         public override async Task StartAsync(UniViewerSessionPlayer player)
         {
             await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            await player.ReadyStartAsync().ConfigureAwait(false);
-            await player.ChangeState(this).ConfigureAwait(false);
+            try { await player.ReadyStartAsync().ConfigureAwait(false); }
+            finally { await player.ChangeState(this).ConfigureAwait(false); }
         }
 
         public override async Task StopAsync(UniViewerSessionPlayer player)
         {
             await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            await player.ReadyStopAsync().ConfigureAwait(false);
-            await player.ChangeState(this).ConfigureAwait(false);
+            try { await player.ReadyStopAsync().ConfigureAwait(false); }
+            finally { await player.ChangeState(this).ConfigureAwait(false); }
         }
 
         public override async Task PauseAsync(UniViewerSessionPlayer player)
         {
             await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            await player.ReadyPauseAsync().ConfigureAwait(false);
-            await player.ChangeState(this).ConfigureAwait(false);
+            try { await player.ReadyPauseAsync().ConfigureAwait(false); }
+            finally { await player.ChangeState(this).ConfigureAwait(false); }
         }
 
         public override async Task ResumeAsync(UniViewerSessionPlayer player)
         {
             await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            await player.ReadyResumeAsync().ConfigureAwait(false);
-            await player.ChangeState(this).ConfigureAwait(false);
+            try { await player.ReadyResumeAsync().ConfigureAwait(false); }
+            finally { await player.ChangeState(this).ConfigureAwait(false); }
         }
 
         /// <summary>
@@ -68,22 +68,22 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         public override async Task Start(UniViewerSessionPlayer player, double position)
         {
             await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            await player.ReadyStartAsync(position).ConfigureAwait(false);
-            await player.ChangeState(this).ConfigureAwait(false);
+            try { await player.ReadyStartAsync(position).ConfigureAwait(false); }
+            finally { await player.ChangeState(this).ConfigureAwait(false); }
         }
 
         public override async Task Drag(UniViewerSessionPlayer player, double position)
         {
             await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            await player.ReadyDragAsync(position).ConfigureAwait(false);
-            await player.ChangeState(this).ConfigureAwait(false);
+            try { await player.ReadyDragAsync(position).ConfigureAwait(false); }
+            finally { await player.ChangeState(this).ConfigureAwait(false); }
         }
 
         public override async Task Skip(UniViewerSessionPlayer player, SkipDirection direction, double skip)
         {
             await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            await player.ReadySkipAsync(direction, skip).ConfigureAwait(false);
-            await player.ChangeState(this).ConfigureAwait(false);
+            try { await player.ReadySkipAsync(direction, skip).ConfigureAwait(false); }
+            finally { await player.ChangeState(this).ConfigureAwait(false); }
         }
 
         /// <summary>
@@ -93,8 +93,8 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         public override async Task OnPlayerEnded(UniViewerSessionPlayer player)
         {
             await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            await player.ReadyPlayerEnded().ConfigureAwait(false);
-            await player.ChangeState(this).ConfigureAwait(false);
+            try { await player.ReadyPlayerEnded().ConfigureAwait(false); }
+            finally { await player.ChangeState(this).ConfigureAwait(false); }
         }
     }
 }
