@@ -24,24 +24,23 @@ namespace EVTEVO.Factory.Mocks
 
         public void Volume(int pChannel, int pLevel)
         {
-            // Raises the event directly, so a call with no subscriber throws
-            // NullReferenceException.
-            VolumeChanged(this, null);
+            // Raises the event only when a subscriber is attached.
+            VolumeChanged?.Invoke(this, null);
         }
 
         public void Volume(int pLevel)
         {
-            VolumeChanged(this, null);
+            VolumeChanged?.Invoke(this, null);
         }
 
         public void Mute(int pChannel, int pEnable)
         {
-            VolumeChanged(this, null);
+            VolumeChanged?.Invoke(this, null);
         }
 
         public void Mute(int pEnable)
         {
-            VolumeChanged(this, null);
+            VolumeChanged?.Invoke(this, null);
         }
 
         /// <summary>
@@ -57,11 +56,11 @@ namespace EVTEVO.Factory.Mocks
         public event EventHandler VolumeChanged;
 
         /// <summary>
-        /// Dispose raises Ended, so a subscriber must be attached before disposing.
+        /// Dispose raises Ended when a subscriber is attached.
         /// </summary>
         public void Dispose()
         {
-            Ended(this, null);
+            Ended?.Invoke(this, null);
         }
     }
 }
