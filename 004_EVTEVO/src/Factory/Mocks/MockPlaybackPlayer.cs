@@ -31,7 +31,7 @@ namespace EVTEVO.Factory.Mocks
             // Play with no marker restarts from zero.
             Marker = 0;
             State = PlayerState.Playing;
-            Playing(this, null);
+            Playing?.Invoke(this, null);
             return true;
         }
 
@@ -39,26 +39,26 @@ namespace EVTEVO.Factory.Mocks
         {
             Marker = marker;
             State = PlayerState.Playing;
-            Playing(this, null);
+            Playing?.Invoke(this, null);
             return true;
         }
 
         public bool Pause()
         {
             State = PlayerState.Paused;
-            Paused(this, null);
+            Paused?.Invoke(this, null);
             return true;
         }
 
         public bool Skip(SkipDirection direction)
         {
             // Seek events bracket the marker change, then PositionChanged follows.
-            SeekBegin(this, null);
+            SeekBegin?.Invoke(this, null);
             // Backward subtracts SkipRate; with Marker 3 and SkipRate 5 the result is clamped to
             // 0.
             Marker = CalculateNewMarkerFromSkip(direction == SkipDirection.Forward ? SkipRate : -SkipRate);
-            SeekEnd(this, null);
-            PositionChanged(this, null);
+            SeekEnd?.Invoke(this, null);
+            PositionChanged?.Invoke(this, null);
             return true;
         }
 
@@ -74,22 +74,22 @@ namespace EVTEVO.Factory.Mocks
 
         public void Volume(int pChannel, int pLevel)
         {
-            VolumeChanged(this, null);
+            VolumeChanged?.Invoke(this, null);
         }
 
         public void Volume(int pLevel)
         {
-            VolumeChanged(this, null);
+            VolumeChanged?.Invoke(this, null);
         }
 
         public void Mute(int pChannel, int pEnable)
         {
-            VolumeChanged(this, null);
+            VolumeChanged?.Invoke(this, null);
         }
 
         public void Mute(int pEnable)
         {
-            VolumeChanged(this, null);
+            VolumeChanged?.Invoke(this, null);
         }
 
         public void Gain(int pChannel, int pEnable)
@@ -107,11 +107,11 @@ namespace EVTEVO.Factory.Mocks
         public event EventHandler VolumeChanged;
 
         /// <summary>
-        /// Raises Ended, which needs a subscriber to avoid a null reference.
+        /// Raises Ended if it has a subscriber.
         /// </summary>
         public void Dispose()
         {
-            Ended(this, null);
+            Ended?.Invoke(this, null);
         }
 
         public void SetEvtevoCanRender(IEvtevoCanRender renderer)
