@@ -17,8 +17,18 @@ namespace EVTEVO.UniViewer
 
     public class PlayerErrorEventArgs : EventArgs
     {
+        public PlayerErrorEventArgs()
+        {
+        }
+
+        public PlayerErrorEventArgs(string message, string detail)
+        {
+            Message = message;
+            Detail = detail;
+        }
+
         /// <summary>
-        /// Properties have no setter and no constructor assigns them, so they are always null.
+        /// Properties are assigned by the constructor; they are null when the parameterless constructor is used.
         /// </summary>
         public string Message { get; }
 
