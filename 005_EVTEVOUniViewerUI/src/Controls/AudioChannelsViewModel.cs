@@ -90,6 +90,7 @@ namespace EVTEVO.UniViewer.UI.Controls
         public async Task IsolateChannel(SessionChannelModel sessionChannelModel)
         {
             sessionChannelModel.IsMuted = false;
+            var wasIsolated = sessionChannelModel.IsIsolated;
 
             var channelsToMute =
                 Channels.Where(c => c != sessionChannelModel && c.IsMuted == sessionChannelModel.IsIsolated)
@@ -103,7 +104,7 @@ namespace EVTEVO.UniViewer.UI.Controls
 
             // Flipped after the mute loop, because InternalToggleMuteAsync clears every isolation
             // flag.
-            sessionChannelModel.IsIsolated = !sessionChannelModel.IsIsolated;
+            sessionChannelModel.IsIsolated = !wasIsolated;
             await NotifyChannelStateChangeAsync();
         }
         public async Task SelectAudioBlock(ActionExecutionContext context)
