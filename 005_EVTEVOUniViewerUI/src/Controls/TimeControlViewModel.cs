@@ -220,8 +220,9 @@ namespace EVTEVO.UniViewer.UI.Controls
             {
                 DateTime? time = _state.MediaStartTime?.AddSeconds(_playbackService.Marker);
                 CurrentDateTime = time;
-                // The cast throws when MediaStartTime is null, because time is then null too.
-                TimeControlInfo.CurrentDateTime = (DateTime)time;
+                // When MediaStartTime is null, time is null too and the model keeps its last value.
+                if (time.HasValue)
+                    TimeControlInfo.CurrentDateTime = time.Value;
             }
         }
 
