@@ -112,9 +112,9 @@ namespace EVTEVO.UniViewer.UI.Converters
                     if (AllowedVariables.Contains(c))
                     {
                         var index = Array.IndexOf(AllowedVariables, c);
-                        // Numbers are written back as text with the current culture, so parsing
+                        // Numbers are written back as text with the invariant culture, so parsing
                         // later relies on the same culture round-trip.
-                        expression[i] = values[index].ToString();
+                        expression[i] = values[index].ToString(CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -191,26 +191,26 @@ namespace EVTEVO.UniViewer.UI.Converters
                 }
             }
 
-            return double.Parse(stack.Pop());
+            return double.Parse(stack.Pop(), CultureInfo.InvariantCulture);
         }
 
         static string Evaluate(string operand1, string operand2, string token)
         {
-            double num1 = double.Parse(operand1);
-            double num2 = double.Parse(operand2);
+            double num1 = double.Parse(operand1, CultureInfo.InvariantCulture);
+            double num2 = double.Parse(operand2, CultureInfo.InvariantCulture);
             char op = token.First();
 
             switch (op)
             {
                 case '+':
-                    return (num2 + num1).ToString();
+                    return (num2 + num1).ToString(CultureInfo.InvariantCulture);
                 case '-':
-                    return (num2 - num1).ToString();
+                    return (num2 - num1).ToString(CultureInfo.InvariantCulture);
                 case '*':
-                    return (num2 * num1).ToString();
+                    return (num2 * num1).ToString(CultureInfo.InvariantCulture);
                 case '/':
                     // Division by zero gives infinity or NaN rather than throwing.
-                    return (num2 / num1).ToString();
+                    return (num2 / num1).ToString(CultureInfo.InvariantCulture);
                 default:
                     throw new ArgumentException(token + " not a valid operator.", nameof(token));
             }
@@ -222,7 +222,7 @@ namespace EVTEVO.UniViewer.UI.Converters
             return AllowedOperators.Contains(c) && c != '(' && c != ')';
         }
 
-        static bool IsNumber(string val) => double.TryParse(val, out _);
+        static bool IsNumber(string val) => double.TryParse(val, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _);
         static bool IsLeftBracket(string val) => val.First() == '(';
         static bool IsRightBracket(string val) => val.First() == ')';
 
