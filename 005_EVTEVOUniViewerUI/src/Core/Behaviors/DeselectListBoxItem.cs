@@ -68,7 +68,8 @@ namespace EVTEVO.UniViewer.UI.Core.Behaviors
                 var container = GetSelectedContainer();
                 var position = e.GetPosition(container);
 
-                if (position.X >= 0
+                if (container != null
+                    && position.X >= 0
                     && position.X <= container.ActualWidth
                     && position.Y >= 0
                     && position.Y <= container.ActualHeight)
