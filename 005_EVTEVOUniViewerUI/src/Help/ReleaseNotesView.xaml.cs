@@ -19,8 +19,9 @@ namespace EVTEVO.UniViewer.UI.Help
 
         private void UIElement_OnMouseDown(object sender, MouseButtonEventArgs e)
         {
-            // Pressing the mouse lets the user drag this window around.
-            DragMove();
+            // Pressing the left mouse button lets the user drag this window around.
+            if (e.ChangedButton == MouseButton.Left)
+                DragMove();
         }
     }
 }
