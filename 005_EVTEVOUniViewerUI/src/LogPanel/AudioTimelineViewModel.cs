@@ -85,6 +85,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
             await _playbackService.PlayMedia(IsSessionFile ? _state.MarkInMarkerWithPauses : _state.MarkInMarker);
             // Subscribed after playback starts; every Tick then checks for the out marker until
             // the handler removes itself.
+            _playbackService.Tick -= _playSegmentHandler;
             _playbackService.Tick += _playSegmentHandler;
         }
 
@@ -114,6 +115,10 @@ namespace EVTEVO.UniViewer.UI.LogPanel
                         await _playbackService.PauseMedia();
                     }
                 }
+            }
+            else
+            {
+                _playbackService.Tick -= _playSegmentHandler;
             }
         }
 
