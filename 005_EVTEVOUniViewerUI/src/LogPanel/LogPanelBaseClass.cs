@@ -107,7 +107,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
         {
             // Wraps to the first match after the last, or after ResetSearch made the old position
             // stale; the reset is consumed once used.
-            if ((_enterCounter == RowsToHighlight.Count - 1) || _isResetNeeded)
+            if ((_enterCounter == (RowsToHighlight?.Count ?? 0) - 1) || _isResetNeeded)
             {
                 _enterCounter = 0;
             }
@@ -127,7 +127,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
             // FindAndHighlightRow ignores.
             if (_enterCounter == 0)
             {
-                _enterCounter = RowsToHighlight.Count - 1;
+                _enterCounter = (RowsToHighlight?.Count ?? 0) - 1;
             }
             else
             {
