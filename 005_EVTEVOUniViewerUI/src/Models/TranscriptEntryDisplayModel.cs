@@ -6,10 +6,10 @@ namespace EVTEVO.UniViewer.UI.Models
     public class TranscriptEntryDisplayModel
     {
         /// <summary>
-        /// TimeSpan-style escaped pattern, but applied here to a DateTime, where "hh" is the
-        /// 12-hour clock with no AM/PM marker.
+        /// TimeSpan-style escaped pattern, but applied here to a DateTime, where "HH" is the
+        /// 24-hour clock.
         /// </summary>
-        private const string TimeFormat = @"hh\:mm\:ss";
+        private const string TimeFormat = @"HH\:mm\:ss";
 
         public TranscriptEntry DataObject { get; set; }
 
