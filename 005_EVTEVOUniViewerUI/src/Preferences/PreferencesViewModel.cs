@@ -157,9 +157,9 @@ namespace EVTEVO.UniViewer.UI.Preferences
                 string[] keySplit = hotkey.HotKeyString?.Split('+');
                 if (keySplit != null)
                 {
-                    // Assumes a "Modifier+Key" form; a string with no '+' throws here. A digit key
-                    // gets a "D" prefix, so "Ctrl+1" with ID 5 becomes "Ctrl+D1+5".
-                    if (char.IsDigit(keySplit[1].First()))
+                    // In a "Modifier+Key" form a digit key gets a "D" prefix, so "Ctrl+1" with
+                    // ID 5 becomes "Ctrl+D1+5"; a single key only has the ID appended.
+                    if (keySplit.Length > 1 && char.IsDigit(keySplit[1].First()))
                         hotkey.HotKeyString = keySplit[0] + "+D" + keySplit[1] + "+" + hotkey.HotKeyID;
                     else
                         hotkey.HotKeyString = hotkey.HotKeyString + "+" + hotkey.HotKeyID;
