@@ -22,8 +22,9 @@ namespace EVTEVO.UniViewer.UI.Shell
 
         private void UIElement_OnMouseDown(object sender, MouseButtonEventArgs e)
         {
-            // Pressing the mouse lets the user drag the About window around.
-            DragMove();
+            // Pressing the left mouse button lets the user drag the About window around.
+            if (e.ChangedButton == MouseButton.Left && e.LeftButton == MouseButtonState.Pressed)
+                DragMove();
         }
     }
 }
