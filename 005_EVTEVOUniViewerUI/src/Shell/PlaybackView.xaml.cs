@@ -22,6 +22,7 @@ namespace EVTEVO.UniViewer.UI.Shell
             // moves by the raw delta: 120 per notch moves the content 120 units.
             var newScrollPosition = ((ScrollViewer) sender).VerticalOffset - e.Delta;
             ((ScrollViewer) sender).ScrollToVerticalOffset(newScrollPosition);
+            e.Handled = true;
         }
 
         private void PlaybackRateButton_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
