@@ -309,13 +309,16 @@ namespace EVTEVO.UniViewer.UI.Shell
                 NotifyOfPropertyChange(() => PlayPauseAutomationName);
             };
             // The first device from the service is taken as the default and marked checked. The
-            // rest follow in the order they were returned. ElementAt(0) throws if the service
+            // rest follow in the order they were returned. No default is set if the service
             // returns no devices.
             List<string> outputDevices = (await _playbackService.QueryAudioOutputDevices()).ToList();
-            var defaultDevice = outputDevices.ElementAt(0);
-            OutputDevices.Add(new EVTEVO.UniViewer.UI.Models.OutputDeviceModel(defaultDevice, true));
-            SelectedOutputDevice = defaultDevice;
-            outputDevices.RemoveAt(0);
+            if (outputDevices.Count > 0)
+            {
+                var defaultDevice = outputDevices.ElementAt(0);
+                OutputDevices.Add(new EVTEVO.UniViewer.UI.Models.OutputDeviceModel(defaultDevice, true));
+                SelectedOutputDevice = defaultDevice;
+                outputDevices.RemoveAt(0);
+            }
             foreach (var outputDevice in outputDevices)
             {
                 OutputDevices.Add(new EVTEVO.UniViewer.UI.Models.OutputDeviceModel(outputDevice, false));
@@ -354,10 +357,13 @@ namespace EVTEVO.UniViewer.UI.Shell
 
             // When no startup file applies, the time control shows a fixed placeholder with both
             // hour and date visible until media loads.
-            TimeControl.TimeControlInfo = new TimeControlModel(new DateTime(1955, 11, 12, 22, 4, 0));
-            TimeControl.IsHourVisible = true;
-            TimeControl.IsDateVisible = true;
-            NotifyOfPropertyChange(() => TimeControl);
+            if (!IsMediaLoaded)
+            {
+                TimeControl.TimeControlInfo = new TimeControlModel(new DateTime(1955, 11, 12, 22, 4, 0));
+                TimeControl.IsHourVisible = true;
+                TimeControl.IsDateVisible = true;
+                NotifyOfPropertyChange(() => TimeControl);
+            }
             IsMuted = false;
         }
 
