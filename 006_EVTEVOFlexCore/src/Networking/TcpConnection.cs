@@ -131,7 +131,16 @@ namespace EVTEVO.Flex.Core.Networking
                 {
                     // Wait briefly if no data to get was receieved
                     if (!_tcpClient.Connected || _tcpClient.Client.Available == 0)
+                    {
+                        // A readable socket with nothing available means the remote side closed
+                        if (_tcpClient.Connected && _tcpClient.Client.Poll(0, SelectMode.SelectRead) && _tcpClient.Client.Available == 0)
+                        {
+                            _logger.LogError($"TCP connection for host {IPAddress}:{Port} was closed by the remote device");
+                            IsFailed = true;
+                            break;
+                        }
                         await Task.Delay(100, token);
+                    }
                     // Get the packet
                     else
                     {

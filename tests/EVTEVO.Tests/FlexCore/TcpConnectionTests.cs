@@ -83,6 +83,20 @@ namespace EVTEVO.Tests.FlexCore
         }
 
         [Fact]
+        public void FailsWhenThePeerClosesAConnectionThatOnlyReceives()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var connection = Connect(listener, out var peer))
+            {
+                peer.Close();
+                listener.Stop();
+
+                Assert.True(WaitUntil(() => connection.IsFailed));
+            }
+        }
+
+        [Fact]
         public void ConnectToAClosedPortThrowsAndMarksFailed()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
