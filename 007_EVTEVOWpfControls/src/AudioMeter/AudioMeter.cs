@@ -54,7 +54,7 @@ namespace EVTEVO.WpfControls.AudioMeter
         {
             ClickEvent = EventManager.RegisterRoutedEvent("Click", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(AudioMeter));
             LevelProperty = DependencyProperty.Register("Level", typeof(float), typeof(AudioMeter), new PropertyMetadata(OnLevelChanged));
-            // Threshold is in decibels. The default of -18 dB is about 0.126 of the width.
+            // Threshold is in decibels. The default of -18 dB is about 0.126 of the meter length.
             ThresholdProperty = DependencyProperty.Register("Threshold", typeof(double), typeof(AudioMeter), new PropertyMetadata(-18.0, OnThresholdPropertyChanged));
             PeakBrushProperty = DependencyProperty.Register("PeakBrush", typeof(Brush), typeof(AudioMeter));
             ClippedBrushProperty = DependencyProperty.Register("ClippedBrush", typeof(Brush), typeof(AudioMeter));
@@ -115,7 +115,7 @@ namespace EVTEVO.WpfControls.AudioMeter
         private static void OnThresholdPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var meter = (AudioMeter)d;
-            meter.ThresholdSize = DecibelsToLinear(meter.Threshold) * meter.ActualWidth;
+            meter.ThresholdSize = DecibelsToLinear(meter.Threshold) * (meter.MeterOrientation == MeterOrientation.Horizontal ? meter.ActualWidth : meter.ActualHeight);
         }
 
         public double Threshold
@@ -212,10 +212,10 @@ namespace EVTEVO.WpfControls.AudioMeter
             // The peak falls in 20 steps of the meter length, so a full peak drops to zero in
             // about 20 ticks.
             _peakRolloffStep = MeterOrientation == MeterOrientation.Horizontal ? ActualWidth / 20 : ActualHeight / 20;
-            // Width is used for every orientation, including vertical.
-            ThresholdSize = DecibelsToLinear(Threshold) * ActualWidth;
-            // Drop per rolloff step in linear level, about 1/14.5. EnforceRolloff is read only
-            // here, so changing it takes effect at the next resize.
+            // Scaled along the same axis as the level: width when horizontal, height otherwise.
+            ThresholdSize = DecibelsToLinear(Threshold) * (MeterOrientation == MeterOrientation.Horizontal ? ActualWidth : ActualHeight);
+            // Drop per rolloff step in linear level, about 1/14.5. It is also set whenever a
+            // rolloff starts, so changing EnforceRolloff takes effect at once.
             _rollingOffset = EnforceRolloff ? 0.06896551724137931 : 0;
             base.OnRenderSizeChanged(sizeInfo);
         }
@@ -240,6 +240,7 @@ namespace EVTEVO.WpfControls.AudioMeter
             }
             else
             {
+                obj._rollingOffset = 0.06896551724137931;
                 obj._levelRolloffTimer.Interval = new TimeSpan(0, 0, 0, 0, 50);
                 obj._levelRolloffTimer.Start();
             }
