@@ -104,8 +104,9 @@ namespace EVTEVO.WpfControls.Wheel
             var wheel = (Wheel)doj;
             // When the value differs, assigning SelectedItem raises OnSelectionChanged, which
             // re-runs SetSelection.
-            wheel.SelectedItem = e.NewValue;
             wheel.ClearSelection();
+            wheel.SelectedItem = e.NewValue;
+            wheel.SetSelection();
         }
 
         public object Selection
@@ -159,7 +160,7 @@ namespace EVTEVO.WpfControls.Wheel
         private void SetSelection()
         {
             // Skip setting the selection if the SelectedItem is not part of the ItemsSource (that's probably the Dependency Property changing)
-            if (Selection != null && !ItemsSource.Cast<object>().Contains(Selection))
+            if (Selection != null && !Items.Cast<object>().Contains(Selection))
             {
                 return;
             }
