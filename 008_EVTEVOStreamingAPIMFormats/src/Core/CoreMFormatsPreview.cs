@@ -65,10 +65,11 @@ namespace EVTEVO.StreamingAPI.MFormats.Core
         }
         public void SetBalance(double balance)
         {
-            // Balance is all-or-nothing: a negative value mutes the right output (-1), and any
-            // other value, zero included, mutes the left.
+            // Balance is all-or-nothing: a negative value mutes the right output (-1), a positive
+            // value mutes the left, and zero plays both.
             if (balance < 0) { Preview.PropsSet("audio_channels", "0+1+2+3+4+5+6+7+8+9+10+11,-1"); }
-            else { Preview.PropsSet("audio_channels", "-1,0+1+2+3+4+5+6+7+8+9+10+11"); }
+            else if (balance > 0) { Preview.PropsSet("audio_channels", "-1,0+1+2+3+4+5+6+7+8+9+10+11"); }
+            else { Preview.PropsSet("audio_channels", "0+1+2+3+4+5+6+7+8+9+10+11,0+1+2+3+4+5+6+7+8+9+10+11"); }
         }
         public void SetAudioDevice(string device)
         {
