@@ -163,7 +163,8 @@ namespace EVTEVO.StreamingAPI.MFormats
             if (channel < 0 || channel >= MAX_AUDIO_CHANNELS)
                 return;
             ChannelMutes[channel] = mute;
-            UpdateMutes();
+            if (Live != null)
+                UpdateMutes();
         }
         /// <summary>
         /// Needs Live, so calling it before SetupAsync fails.
