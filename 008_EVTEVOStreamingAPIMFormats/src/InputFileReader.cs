@@ -229,7 +229,7 @@ namespace EVTEVO.StreamingAPI.MFormats
 
         private MFFrame GetNextFrame()
         {
-            _mfReader.SourceFrameGet(-1L, out var frame, $"rate={PlaybackRate}");
+            _mfReader.SourceFrameGet(-1L, out var frame, "rate=" + PlaybackRate.ToString(System.Globalization.CultureInfo.InvariantCulture));
             _Position.IncrementPosition(frame);
             return frame;
         }
