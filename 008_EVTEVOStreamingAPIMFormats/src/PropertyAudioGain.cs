@@ -1,6 +1,7 @@
 namespace EVTEVO.StreamingAPI.MFormats
 {
   using System;
+  using System.Globalization;
 
   /// <summary>
   /// Builds the comma-separated per-channel "audio_gain" string in dB; channels never set stay 0,
@@ -26,10 +27,10 @@ namespace EVTEVO.StreamingAPI.MFormats
       {
         if (i == 0)
         {
-          gain += $"{ChannelGains[i]}";
+          gain += ChannelGains[i].ToString(CultureInfo.InvariantCulture);
           continue;
         }
-        gain += $",{ChannelGains[i]}";
+        gain += "," + ChannelGains[i].ToString(CultureInfo.InvariantCulture);
       }
 
       return gain;
