@@ -50,25 +50,55 @@ namespace EVTEVO.StreamingAPI.MFormats.Shared
         public static extern void SetPitch(IntPtr h, float newPitch);
 
         /// <summary>
-        /// Buffer arguments are addresses passed as 64-bit integers; the count is in samples per
-        /// channel, as SoundTouch defines it.
+        /// Buffer addresses come in as 64-bit integers and go to the library as pointers; the count
+        /// is in samples per channel, as SoundTouch defines it.
         /// </summary>
         [DllImport(SoundTouchLibrary, EntryPoint = "soundtouch_putSamples_i16", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void PutSamples_i16(IntPtr h, long samples, uint numSamples);
+        private static extern void PutSamples_i16Ptr(IntPtr h, IntPtr samples, uint numSamples);
+
+        public static void PutSamples_i16(IntPtr h, long samples, uint numSamples)
+        {
+            PutSamples_i16Ptr(h, new IntPtr(samples), numSamples);
+        }
 
         [DllImport(SoundTouchLibrary, EntryPoint = "soundtouch_receiveSamples_i16", CallingConvention = CallingConvention.Cdecl)]
-        public static extern uint ReceiveSamples_i16(IntPtr h, long outBuffer, uint maxSamples);
+        private static extern uint ReceiveSamples_i16Ptr(IntPtr h, IntPtr outBuffer, uint maxSamples);
+
+        public static uint ReceiveSamples_i16(IntPtr h, long outBuffer, uint maxSamples)
+        {
+            return ReceiveSamples_i16Ptr(h, new IntPtr(outBuffer), maxSamples);
+        }
 
         [DllImport(SoundTouchLibrary, EntryPoint = "soundtouch_putSamples_i32", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void PutSamples_i32(IntPtr h, long samples, uint numSamples);
+        private static extern void PutSamples_i32Ptr(IntPtr h, IntPtr samples, uint numSamples);
+
+        public static void PutSamples_i32(IntPtr h, long samples, uint numSamples)
+        {
+            PutSamples_i32Ptr(h, new IntPtr(samples), numSamples);
+        }
 
         [DllImport(SoundTouchLibrary, EntryPoint = "soundtouch_receiveSamples_i32", CallingConvention = CallingConvention.Cdecl)]
-        public static extern uint ReceiveSamples_i32(IntPtr h, long outBuffer, uint maxSamples);
+        private static extern uint ReceiveSamples_i32Ptr(IntPtr h, IntPtr outBuffer, uint maxSamples);
+
+        public static uint ReceiveSamples_i32(IntPtr h, long outBuffer, uint maxSamples)
+        {
+            return ReceiveSamples_i32Ptr(h, new IntPtr(outBuffer), maxSamples);
+        }
 
         [DllImport(SoundTouchLibrary, EntryPoint = "soundtouch_putSamples_float", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void PutSamples_float(IntPtr h, long samples, uint numSamples);
+        private static extern void PutSamples_floatPtr(IntPtr h, IntPtr samples, uint numSamples);
+
+        public static void PutSamples_float(IntPtr h, long samples, uint numSamples)
+        {
+            PutSamples_floatPtr(h, new IntPtr(samples), numSamples);
+        }
 
         [DllImport(SoundTouchLibrary, EntryPoint = "soundtouch_receiveSamples_float", CallingConvention = CallingConvention.Cdecl)]
-        public static extern uint ReceiveSamples_float(IntPtr h, long outBuffer, uint maxSamples);
+        private static extern uint ReceiveSamples_floatPtr(IntPtr h, IntPtr outBuffer, uint maxSamples);
+
+        public static uint ReceiveSamples_float(IntPtr h, long outBuffer, uint maxSamples)
+        {
+            return ReceiveSamples_floatPtr(h, new IntPtr(outBuffer), maxSamples);
+        }
     }
 }
