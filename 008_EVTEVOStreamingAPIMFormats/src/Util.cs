@@ -33,8 +33,8 @@ namespace EVTEVO.StreamingAPI.MFormats
             {
                 double attenFactor = v / 100.0;
      
-                // Math.Log is the natural log, not log10; e.g. 50 gives 20 * ln(0.5), about -13.9.
-                double vol = 20.0 * Math.Log(attenFactor); 
+                // Math.Log10 gives decibels; e.g. 50 gives 20 * log10(0.5), about -6.0.
+                double vol = 20.0 * Math.Log10(attenFactor); 
                 return vol;
             }
 
