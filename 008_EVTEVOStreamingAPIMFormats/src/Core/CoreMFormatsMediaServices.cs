@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using System.Globalization;
 using EVTEVO.StreamingAPI.Graph;
 using EVTEVO.StreamingAPI.MFormats.Overlay;
 using MFORMATSLib;
@@ -120,7 +121,7 @@ namespace EVTEVO.StreamingAPI.MFormats.Core
             }
             private double GetDouble(string key)
             {
-                double.TryParse(GetString(key),out var value);
+                double.TryParse(GetString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var value);
                 return value;
             }
             private double DurationInSeconds
@@ -128,7 +129,7 @@ namespace EVTEVO.StreamingAPI.MFormats.Core
                 get
                 {
                     double duration = 0;
-                    if (ReaderProperties.TryGetValue("info::duration", out var info)) {double.TryParse(info,out duration);}
+                    if (ReaderProperties.TryGetValue("info::duration", out var info)) {double.TryParse(info, NumberStyles.Float, CultureInfo.InvariantCulture, out duration);}
                     return duration;
                 }
             }
