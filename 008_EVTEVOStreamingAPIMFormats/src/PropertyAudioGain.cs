@@ -40,8 +40,8 @@ namespace EVTEVO.StreamingAPI.MFormats
     {
       int Boxin(int v)
       {
-        // Volume is clamped to 1..100 so the log never sees zero. Example: 50 gives 20*ln(0.5) =
-        // -13.86; 1 gives -92.1.
+        // Volume is clamped to 1..100 so the log never sees zero. Example: 50 gives
+        // 20*log10(0.5) = -6.02; 1 gives -40.
         v = v < 1 ? 1 : v;
         v = v > 100 ? 100 : v;
         return v;
@@ -50,7 +50,7 @@ namespace EVTEVO.StreamingAPI.MFormats
       double ToAttenuation(int v)
       {
         double d = v / 100d;
-        double a = 20d * Math.Log(d);
+        double a = 20d * Math.Log10(d);
         return a;
       }
 
