@@ -21,6 +21,7 @@ namespace EVTEVO.UniViewer.UI.Preferences
 			if (sender != null)
 			{
 				(sender as ScrollViewer).ScrollToVerticalOffset((sender as ScrollViewer).VerticalOffset - e.Delta);
+				e.Handled = true;
 			}
 		}
 	}

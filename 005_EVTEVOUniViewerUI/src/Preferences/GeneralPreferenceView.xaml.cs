@@ -20,6 +20,7 @@ namespace EVTEVO.UniViewer.UI.Preferences
 			if (sender != null)
 			{
 				(sender as System.Windows.Controls.ScrollViewer).ScrollToVerticalOffset((sender as System.Windows.Controls.ScrollViewer).VerticalOffset - e.Delta);
+				e.Handled = true;
 			}
 		}
 	}

@@ -19,6 +19,7 @@ namespace EVTEVO.UniViewer.UI.PropertiesPanel
             // Scrolls by the raw wheel delta in pixels, so one notch of 120 moves the view 120
             // pixels.
             scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset - e.Delta);
+            e.Handled = true;
         }
     }
 }
