@@ -48,6 +48,10 @@ namespace EVTEVO.UniViewer.Core.Entities.JVL
                     reader.ReadEndElement();
                 }
             }
+            else
+            {
+                reader.Read();
+            }
         }
 
         public void WriteXml(XmlWriter writer)
