@@ -20,7 +20,9 @@ namespace EVTEVO.UniViewer.Core.TranscriptLoaders
             var pieces = str.Split(':', ',', '.').Select(ab => int.TryParse(ab, out var n) ? n : throw new TranscriptParsingException(path)).ToList();
             if (pieces.Count() != 4)
                 throw new TranscriptParsingException(path);
-            return new TimeSpan(0, pieces[0], pieces[1], pieces[2], pieces[3]);
+            int fractionDigits = str.Split(':', ',', '.')[3].Trim().Length;
+            long fractionTicks = pieces[3] * TimeSpan.TicksPerSecond / (long)Math.Pow(10, fractionDigits);
+            return new TimeSpan(0, pieces[0], pieces[1], pieces[2]) + TimeSpan.FromTicks(fractionTicks);
         }
         /// <summary>
         /// Each cue line containing "--&gt;" takes only the single next line as its text; further
