@@ -2,7 +2,7 @@ using System;
 namespace EVTEVO.PlaybackSystem.StreamingAPI
 {
   /// <summary>
-  /// Holds the setter of the current graph; PlayerGlobalVolume.2.cs keeps the level and replays it
+  /// Holds the setter of the current graph; PlayerGlobalVolume.Level.cs keeps the level and replays it
   /// into each new graph.
   /// </summary>
   partial class PlayerGlobalVolume
