@@ -39,7 +39,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
             Graph.EndOfMedia += EndOfMediaHandler;
             Graph.MarkoutSignaled += MarkoutSignaledHandler;
             // The marks are applied before the graph is started in SaveSegment.
-            Graph.SetMarkintMarkout(Markin, Markout);
+            Graph.SetMarkinMarkout(Markin, Markout);
         }
 
         private async Task<bool> SaveSegment()

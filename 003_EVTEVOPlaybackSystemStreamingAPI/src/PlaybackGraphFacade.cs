@@ -122,7 +122,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
     /// Mark-in and mark-out are passed through unchecked, and MarkoutSignaled below is raised by
     /// the same file reader filter.
     /// </summary>
-    public void SetMarkintMarkout(double markin, double markout)
+    public void SetMarkinMarkout(double markin, double markout)
     => MarkinMarkout?.Set(markin, markout);
 
     public void ResetMarkinMarkout()
