@@ -171,7 +171,7 @@ namespace EVTEVO.StreamingAPI.MFormats
         /// </summary>
         private void UpdateMutes()
         {
-            var channelLayout = AnotherAudioChannelLayoutBuilder.Build(
+            var channelLayout = MixerLoopbackChannelLayoutBuilder.Build(
                 0,
                 ActiveDiscreteChannelCount,
                 MixerChannelCount,

@@ -7,7 +7,7 @@ namespace EVTEVO.StreamingAPI.MFormats
     /// joined by ",", "+" joins channels summed into one downmix side, and "-1" marks a silent
     /// slot.
     /// </summary>
-    internal class AnotherAudioChannelLayoutBuilder
+    internal class MixerLoopbackChannelLayoutBuilder
     {
         private int _channelCount;
 
@@ -28,7 +28,7 @@ namespace EVTEVO.StreamingAPI.MFormats
             bool[] channelMutes)
         {
             var builder =
-                new AnotherAudioChannelLayoutBuilder(
+                new MixerLoopbackChannelLayoutBuilder(
                     MixerIndex,
                     MixerCount,
                     LoopbackIndex,
@@ -67,7 +67,7 @@ namespace EVTEVO.StreamingAPI.MFormats
         private int LoopbackCount { get; }
         private int LoopbackIndex { get; }
 
-        private AnotherAudioChannelLayoutBuilder(
+        private MixerLoopbackChannelLayoutBuilder(
             int mixerIndex,
             int mixerCount,
             int loopbackIndex,
