@@ -12,7 +12,7 @@ namespace EVTEVO.Tests.FlexCore
         [Fact]
         public void SeedsFromConfigJsonBesideTheProgramThenKeepsSavedChanges()
         {
-            // Config.json beside the tests is the program's seed, copied with the 005 build.
+            // Config.json beside the tests is the program's seed, copied with the EVTEVO.UniViewer.UI build.
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             var settings = new ApplicationSettings { ConfigPath = Path.Combine(dir, "user", "Config.json") };
             try

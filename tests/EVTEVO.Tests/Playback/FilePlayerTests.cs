@@ -12,7 +12,7 @@ namespace EVTEVO.Tests.Playback
 {
     /// <summary>
     /// Single-file players made through the playback system loaded by name, playing WAV files
-    /// through the engine (008) and the MFormats stand-in.
+    /// through the engine (EVTEVO.StreamingAPI.MFormats) and the MFormats stand-in.
     /// </summary>
     public class FilePlayerTests
     {

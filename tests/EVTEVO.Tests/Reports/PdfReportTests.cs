@@ -20,7 +20,7 @@ using Xunit;
 namespace EVTEVO.Tests.Reports
 {
     /// <summary>
-    /// The report job of 005 (menu "Save as PDF", notes panel "Save Selection as PDF"): a saved
+    /// The report job of EVTEVO.UniViewer.UI (menu "Save as PDF", notes panel "Save Selection as PDF"): a saved
     /// Notewise 3 log loaded through SessionFactory, held in a SessionModel as the playback view
     /// holds it, the report model built by ReportActions from the published message, and the PDF
     /// written by PdfGenerator. The save dialog around it is WPF and is not run here.

@@ -17,7 +17,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 namespace EVTEVO.Tests.Sessions
 {
     /// <summary>
-    /// PlaybackService joined as 005's Bootstrapper joins it (the playback system loaded by name,
+    /// PlaybackService joined as EVTEVO.UniViewer.UI's Bootstrapper joins it (the playback system loaded by name,
     /// the session factory with both loaders, the transcript factory), and a folder for the files a
     /// test writes.
     /// </summary>
