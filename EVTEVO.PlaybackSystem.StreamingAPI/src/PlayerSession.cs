@@ -324,8 +324,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         DateTime DateTimeFromMarker( Double marker )
         {
             var span = TimeSpan.FromSeconds( marker );
-            var result = EvtevoSession.StartTime + span;
-            return result;
+            return EvtevoSession.StartTime + span;
         }
 
         /// <summary>

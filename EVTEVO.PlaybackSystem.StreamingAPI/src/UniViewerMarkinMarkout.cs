@@ -27,8 +27,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         {
             using( var graph = FnGraphCreator( filename ) )
             {
-                var result = await MarkinMarkoutWriter.WriteSegment( graph, markin, markout ).ConfigureAwait( false );
-                return result;
+                return await MarkinMarkoutWriter.WriteSegment( graph, markin, markout ).ConfigureAwait( false );
             }
         }
     }

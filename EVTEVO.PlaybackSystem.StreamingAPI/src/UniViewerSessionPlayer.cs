@@ -342,8 +342,7 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
 
         private IUniViewerPlayerAPI CreatePlayer(string filename)
         {
-            var player = UniViewerPlayerBuilder.Create(FnCreateGraph(filename), StateMachine).RealizePlayer(null);
-            return player;
+            return UniViewerPlayerBuilder.Create(FnCreateGraph(filename), StateMachine).RealizePlayer(null);
         }
 
         private void InitializePlayer()

@@ -50,8 +50,7 @@ namespace EVTEVO.StreamingAPI.MFormats
       double ToAttenuation(int v)
       {
         double d = v / 100d;
-        double a = 20d * Math.Log10(d);
-        return a;
+        return 20d * Math.Log10(d);
       }
 
       // Out-of-range channels are ignored, but the current string is still returned.

@@ -34,8 +34,7 @@ namespace EVTEVO.StreamingAPI.MFormats
                 double attenFactor = v / 100.0;
      
                 // Math.Log10 gives decibels; e.g. 50 gives 20 * log10(0.5), about -6.0.
-                double vol = 20.0 * Math.Log10(attenFactor); 
-                return vol;
+                return 20.0 * Math.Log10(attenFactor);
             }
 
             return ToAttenuation(Boxin(volume));

@@ -19,8 +19,7 @@ namespace EVTEVO.UniViewer.Core
         public async Task<EVTEVO.Playback.IEvtevoSession> CreateFromPathAsync(string filePath, SessionType sessionType)
         {
             var sessionLoader = SelectSessionLoader(sessionType);
-            var session = await sessionLoader.LoadAsync(filePath);
-            return session;
+            return await sessionLoader.LoadAsync(filePath);
         }
 
         private ISessionLoader SelectSessionLoader(SessionType sessionType)

@@ -37,7 +37,7 @@ namespace EVTEVO.UniViewer.Core.Utilities
                     // The version is the second path segment of the blob URI, since the account
                     // name forms the first segment. A name that does not parse as a Version
                     // throws.
-                    versions.Add(Version.Parse(item.Uri.Segments[ 2 ].Replace("/", string.Empty).ToString()));
+                    versions.Add(Version.Parse(item.Uri.Segments[ 2 ].Replace("/", string.Empty)));
                 }
             } while (continuationToken != null);
 
@@ -116,8 +116,7 @@ namespace EVTEVO.UniViewer.Core.Utilities
         private CloudBlobContainer EnsureContainer(string containerName)
         {
             var blobClient = _storageAccount.CreateCloudBlobClient();
-            var container = blobClient.GetContainerReference(containerName);
-            return container;
+            return blobClient.GetContainerReference(containerName);
         }
     }
 }

@@ -39,9 +39,8 @@ namespace EVTEVO.UniViewer.Core.Entities.JVL
                     // advances past each record, so the loop moves forward.
                     while (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "Master")
                     {
-                        var info = new JvlPublishSession();
                         var ser = new XmlSerializer(typeof(JvlPublishSession));
-                        info = (JvlPublishSession)ser.Deserialize(reader);
+                        var info = (JvlPublishSession)ser.Deserialize(reader);
                         Masters.Add(info);
                     }
 

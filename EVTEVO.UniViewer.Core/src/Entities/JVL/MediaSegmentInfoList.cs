@@ -39,8 +39,7 @@ namespace EVTEVO.UniViewer.Core.Entities.JVL
                     while (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == "MediaSegment")
                     {
                         var ser = new XmlSerializer(typeof(MediaSegmentInfo));
-                        var info = new MediaSegmentInfo();
-                        info = (MediaSegmentInfo)ser.Deserialize(reader);
+                        var info = (MediaSegmentInfo)ser.Deserialize(reader);
                         MediaSegments.Add(info);
                     }
 
