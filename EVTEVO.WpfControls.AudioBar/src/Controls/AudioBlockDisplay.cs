@@ -209,7 +209,7 @@ namespace EVTEVO.WpfControls.AudioBar.Controls
         public int LastFrameDisplayed
         {
             get => (int)GetValue(LastFrameDisplayedProperty);
-            private set => SetValue(LastFrameDisplayedPropertyKey, (object)value);
+            private set => SetValue(LastFrameDisplayedPropertyKey, value);
         }
 
         public static readonly DependencyProperty HighlightStartFrameProperty;

@@ -65,7 +65,7 @@ namespace EVTEVO.WpfControls.Wheel
 
         public object CenterContent
         {
-            get => (object)GetValue(CenterContentProperty);
+            get => GetValue(CenterContentProperty);
             set => SetValue(CenterContentProperty, value);
         }
 
