@@ -17,13 +17,7 @@ namespace EVTEVO.UniViewer.Core.TranscriptLoaders
         /// </summary>
         private TimeSpan ToTimeSpan(String str, String path)
         {
-            // A non-numeric part is reported as a parse error of the file, like a wrong count.
-            List<int> pieces = str.Split(':').Select(x => int.TryParse(x, out var n) ? n : throw new TranscriptParsingException(path)).ToList();
-            if (pieces.Count() != 4)
-                throw new TranscriptParsingException(path);
-            int fractionDigits = str.Split(':')[3].Trim().Length;
-            long fractionTicks = pieces[3] * TimeSpan.TicksPerSecond / (long)Math.Pow(10, fractionDigits);
-            return new TimeSpan(0, pieces[0], pieces[1], pieces[2]) + TimeSpan.FromTicks(fractionTicks);
+            return TranscriptTime.FromParts(str.Split(':'), path);
         }
         /// <summary>
         /// Blank lines and "enCaption" header lines are skipped. Every other line must be start,

@@ -17,12 +17,7 @@ namespace EVTEVO.UniViewer.Core.TranscriptLoaders
         /// </summary>
         private TimeSpan ToTimeSpan(String str, String path)
         {
-            var pieces = str.Split(':', ',', '.').Select(ab => int.TryParse(ab, out var n) ? n : throw new TranscriptParsingException(path)).ToList();
-            if (pieces.Count() != 4)
-                throw new TranscriptParsingException(path);
-            int fractionDigits = str.Split(':', ',', '.')[3].Trim().Length;
-            long fractionTicks = pieces[3] * TimeSpan.TicksPerSecond / (long)Math.Pow(10, fractionDigits);
-            return new TimeSpan(0, pieces[0], pieces[1], pieces[2]) + TimeSpan.FromTicks(fractionTicks);
+            return TranscriptTime.FromParts(str.Split(':', ',', '.'), path);
         }
         /// <summary>
         /// Each cue line containing "--&gt;" takes only the single next line as its text; further
