@@ -38,25 +38,11 @@ namespace EVTEVO.StreamingAPI.MFormats
 
     public string SetGain(int channel, int volume)
     {
-      int Boxin(int v)
-      {
-        // Volume is clamped to 1..100 so the log never sees zero. Example: 50 gives
-        // 20*log10(0.5) = -6.02; 1 gives -40.
-        v = v < 1 ? 1 : v;
-        v = v > 100 ? 100 : v;
-        return v;
-      }
-
-      double ToAttenuation(int v)
-      {
-        double d = v / 100d;
-        return 20d * Math.Log10(d);
-      }
-
       // Out-of-range channels are ignored, but the current string is still returned.
       if (channel >= 0 && channel < _numberOfChannels)
       {
-        ChannelGains[channel] = ToAttenuation(Boxin(volume));
+        // The same decibels as the global volume: clamped to 1..100, then 20*log10(v/100).
+        ChannelGains[channel] = Util.VolumeToDb(volume);
       }
 
       return ToString();
