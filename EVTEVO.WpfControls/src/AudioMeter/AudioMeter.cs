@@ -27,6 +27,10 @@ namespace EVTEVO.WpfControls.AudioMeter
         /// The level actually drawn. It trails Level on the way down while EnforceRolloff is on.
         /// </summary>
         private float _rollingLevel;
+        /// <summary>
+        /// Drop per rolloff step in linear level, about 1/14.5.
+        /// </summary>
+        private const double RollingOffsetStep = 0.06896551724137931;
         private double _rollingOffset;
         private double _peakRolloffStep;
         public static readonly RoutedEvent ClickEvent;//the Click event declaration
@@ -115,7 +119,7 @@ namespace EVTEVO.WpfControls.AudioMeter
         private static void OnThresholdPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var meter = (AudioMeter)d;
-            meter.ThresholdSize = DecibelsToLinear(meter.Threshold) * (meter.MeterOrientation == MeterOrientation.Horizontal ? meter.ActualWidth : meter.ActualHeight);
+            meter.ThresholdSize = DecibelsToLinear(meter.Threshold) * meter.MeterLength;
         }
 
         public double Threshold
@@ -211,12 +215,12 @@ namespace EVTEVO.WpfControls.AudioMeter
 
             // The peak falls in 20 steps of the meter length, so a full peak drops to zero in
             // about 20 ticks.
-            _peakRolloffStep = MeterOrientation == MeterOrientation.Horizontal ? ActualWidth / 20 : ActualHeight / 20;
-            // Scaled along the same axis as the level: width when horizontal, height otherwise.
-            ThresholdSize = DecibelsToLinear(Threshold) * (MeterOrientation == MeterOrientation.Horizontal ? ActualWidth : ActualHeight);
-            // Drop per rolloff step in linear level, about 1/14.5. It is also set whenever a
-            // rolloff starts, so changing EnforceRolloff takes effect at once.
-            _rollingOffset = EnforceRolloff ? 0.06896551724137931 : 0;
+            _peakRolloffStep = MeterLength / 20;
+            // Scaled along the same axis as the level.
+            ThresholdSize = DecibelsToLinear(Threshold) * MeterLength;
+            // The step is also set whenever a rolloff starts, so changing EnforceRolloff takes effect at
+            // once.
+            _rollingOffset = EnforceRolloff ? RollingOffsetStep : 0;
             base.OnRenderSizeChanged(sizeInfo);
         }
 
@@ -240,7 +244,7 @@ namespace EVTEVO.WpfControls.AudioMeter
             }
             else
             {
-                obj._rollingOffset = 0.06896551724137931;
+                obj._rollingOffset = RollingOffsetStep;
                 obj._levelRolloffTimer.Interval = new TimeSpan(0, 0, 0, 0, 50);
                 obj._levelRolloffTimer.Start();
             }
@@ -319,14 +323,15 @@ namespace EVTEVO.WpfControls.AudioMeter
             SetAudioMeterLevel(_rollingLevel);
         }
 
+        /// <summary>
+        /// Width when horizontal; circular and vertical both use the height. In circular mode width
+        /// and height are nearly equal.
+        /// </summary>
+        private double MeterLength => MeterOrientation == MeterOrientation.Horizontal ? ActualWidth : ActualHeight;
+
         private void SetAudioMeterLevel(float useLevel)
         {
-            // Circular and vertical both scale by height. In circular mode width and height are
-            // nearly equal.
-            if (MeterOrientation == MeterOrientation.Horizontal)
-                MeterSize = useLevel * ActualWidth;
-            else
-                MeterSize = useLevel * ActualHeight;
+            MeterSize = useLevel * MeterLength;
 
             // A new high re-arms the hold timer and cancels any fall in progress.
             if (MeterSize > PeakSize)
