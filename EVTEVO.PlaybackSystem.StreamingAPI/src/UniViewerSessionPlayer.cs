@@ -135,22 +135,27 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
             var start = Session.MediaSecondsFromMarker(markin);
             var end = Session.MediaSecondsFromMarker(markout);
             var dstFname = this.FilenameFrom(markin, src, folder);
-            // The destination name is returned only when the save function reports success.
-            if (!await FnSaveSegment(src, dstFname, start, end).ConfigureAwait(false))
-            {
-                throw new IOException($"Failed to save segment to {dstFname}");
-            }
+            await SaveSegmentAsync(src, dstFname, start, end).ConfigureAwait(false);
             return dstFname;
         }
         private async Task<string> TransformLastFile(string src, string folder, DateTime startTime, double markout)
         {
             var dstFname = FilenameFrom(src, folder, startTime);
             var seconds = Session.MediaSecondsFromMarker(markout);
-            if (!await FnSaveSegment(src, dstFname, 0.0, seconds).ConfigureAwait(false))
+            await SaveSegmentAsync(src, dstFname, 0.0, seconds).ConfigureAwait(false);
+            return dstFname;
+        }
+
+        /// <summary>
+        /// Throws when the save function reports failure, so a destination name is only returned
+        /// for a file that was written.
+        /// </summary>
+        private async Task SaveSegmentAsync(string src, string dstFname, double start, double end)
+        {
+            if (!await FnSaveSegment(src, dstFname, start, end).ConfigureAwait(false))
             {
                 throw new IOException($"Failed to save segment to {dstFname}");
             }
-            return dstFname;
         }
 
         private static async Task<string> CopyFileToFolder(string src, string folder, DateTime startTime)
