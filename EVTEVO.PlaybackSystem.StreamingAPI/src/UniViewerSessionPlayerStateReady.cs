@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using EVTEVO.Playback;
 
@@ -31,70 +32,45 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         }
 
         /// <summary>
-        /// If the Ready call throws, the player still returns to the Ready state, because the switch
-        /// back to Ready runs in a finally block.
+        /// Runs one Ready call under the busy state. If it throws, the player still returns to the
+        /// Ready state, because the switch back to Ready runs in a finally block.
         /// </summary>
-        public override async Task StartAsync(UniViewerSessionPlayer player)
+        private async Task WhileBusy(UniViewerSessionPlayer player, Func<Task> readyCall)
         {
             await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            try { await player.ReadyStartAsync().ConfigureAwait(false); }
+            try { await readyCall().ConfigureAwait(false); }
             finally { await player.ChangeState(this).ConfigureAwait(false); }
         }
 
-        public override async Task StopAsync(UniViewerSessionPlayer player)
-        {
-            await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            try { await player.ReadyStopAsync().ConfigureAwait(false); }
-            finally { await player.ChangeState(this).ConfigureAwait(false); }
-        }
+        public override Task StartAsync(UniViewerSessionPlayer player)
+            => WhileBusy(player, () => player.ReadyStartAsync());
 
-        public override async Task PauseAsync(UniViewerSessionPlayer player)
-        {
-            await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            try { await player.ReadyPauseAsync().ConfigureAwait(false); }
-            finally { await player.ChangeState(this).ConfigureAwait(false); }
-        }
+        public override Task StopAsync(UniViewerSessionPlayer player)
+            => WhileBusy(player, () => player.ReadyStopAsync());
 
-        public override async Task ResumeAsync(UniViewerSessionPlayer player)
-        {
-            await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            try { await player.ReadyResumeAsync().ConfigureAwait(false); }
-            finally { await player.ChangeState(this).ConfigureAwait(false); }
-        }
+        public override Task PauseAsync(UniViewerSessionPlayer player)
+            => WhileBusy(player, () => player.ReadyPauseAsync());
+
+        public override Task ResumeAsync(UniViewerSessionPlayer player)
+            => WhileBusy(player, () => player.ReadyResumeAsync());
 
         /// <summary>
         /// Starts playback from the given position; the same busy, act, restore order applies.
         /// </summary>
-        public override async Task Start(UniViewerSessionPlayer player, double position)
-        {
-            await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            try { await player.ReadyStartAsync(position).ConfigureAwait(false); }
-            finally { await player.ChangeState(this).ConfigureAwait(false); }
-        }
+        public override Task Start(UniViewerSessionPlayer player, double position)
+            => WhileBusy(player, () => player.ReadyStartAsync(position));
 
-        public override async Task Drag(UniViewerSessionPlayer player, double position)
-        {
-            await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            try { await player.ReadyDragAsync(position).ConfigureAwait(false); }
-            finally { await player.ChangeState(this).ConfigureAwait(false); }
-        }
+        public override Task Drag(UniViewerSessionPlayer player, double position)
+            => WhileBusy(player, () => player.ReadyDragAsync(position));
 
-        public override async Task Skip(UniViewerSessionPlayer player, SkipDirection direction, double skip)
-        {
-            await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            try { await player.ReadySkipAsync(direction, skip).ConfigureAwait(false); }
-            finally { await player.ChangeState(this).ConfigureAwait(false); }
-        }
+        public override Task Skip(UniViewerSessionPlayer player, SkipDirection direction, double skip)
+            => WhileBusy(player, () => player.ReadySkipAsync(direction, skip));
 
         /// <summary>
         /// End of media is handled like a command, so the player is briefly busy while it processes
         /// the end.
         /// </summary>
-        public override async Task OnPlayerEnded(UniViewerSessionPlayer player)
-        {
-            await player.ChangeState(UniViewerSessionPlayerStateBusy.Instance).ConfigureAwait(false);
-            try { await player.ReadyPlayerEnded().ConfigureAwait(false); }
-            finally { await player.ChangeState(this).ConfigureAwait(false); }
-        }
+        public override Task OnPlayerEnded(UniViewerSessionPlayer player)
+            => WhileBusy(player, () => player.ReadyPlayerEnded());
     }
 }
