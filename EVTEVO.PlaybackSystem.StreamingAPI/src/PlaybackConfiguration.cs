@@ -33,14 +33,13 @@ namespace EVTEVO.PlaybackSystem.StreamingAPI
         try
         {
           _audioSinks = ((_engine as IConfigureSinkAudioDevices)?.GetSinkAudioDeviceNames() ?? _audioSinks);
-          _configTcs.TrySetResult(_audioSinks);
-          _audioSinks.ForEach(x => Log.LogInformation("Audio sink: " + x));
         }
         catch (System.Exception ex)
         {
           Log.LogError(ex, "Listing audio sink devices failed");
-          _configTcs.TrySetResult(_audioSinks);
         }
+        _configTcs.TrySetResult(_audioSinks);
+        _audioSinks.ForEach(x => Log.LogInformation("Audio sink: " + x));
       });
     }
     public string AudioOutput { get; set; }
