@@ -35,8 +35,7 @@ namespace EVTEVO.StreamingAPI.MFormats
     }
 
     /// <summary>
-    /// Subscribers attach straight to the frame counter. They stop receiving events once the timed
-    /// loop clears FrameCounter at the end of its run.
+    /// Subscribers attach straight to the frame counter, which is kept for every run of the loop.
     /// </summary>
     public event EventHandler<DiagnosticsGraphLoopSnapshotEventArgs> GraphLoopSnapshotEvents
     {
@@ -91,10 +90,6 @@ namespace EVTEVO.StreamingAPI.MFormats
       GlobalConfig.GlobalEvents.FireGraphLoopTerminated(this, FrameCounter);
 
       Log.LogInformation(FrameCounter.ToString());
-
-      // Only this timed path clears the counter, so a later restart of this loop would hit a null
-      // FrameCounter.
-      FrameCounter = null;
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using EVTEVO.StreamingAPI.Graph;
+using EVTEVO.Tests.Sessions;
 using Xunit;
 
 namespace EVTEVO.Tests.Engine
@@ -14,10 +15,11 @@ namespace EVTEVO.Tests.Engine
         public void Dispose() => _engine.Dispose();
 
         /// <summary>Reader, switcher and, optionally, the speed control in front of a file writer.</summary>
-        private IGraphControls FileGraph(string input, string output, bool speedControl)
+        private IGraphControls FileGraph(string input, string output, bool speedControl, int timedLoopFrames = 0)
         {
             var sources = _engine.Sources();
             sources.AddInputFileReader("Reader", input, AudioChannelsMix.DiscreteOnly, false);
+            if (timedLoopFrames > 0) sources.SetTimedGraphLoop(timedLoopFrames);
 
             var channels = _engine.Channels();
             channels.SetOutputPath(_engine.Folder);
@@ -95,6 +97,26 @@ namespace EVTEVO.Tests.Engine
 
             var output = WavFile.Load(_engine.PathOf("tail.wav"));
             Assert.Equal(input.Channels[0].Skip(24000).ToArray(), output.Channels[0]);
+        }
+
+        [Fact]
+        public async Task TimedLoopRunsAgainAfterItHasFinished()
+        {
+            WavFile.Tones(2, 48000, 1.0).Save(_engine.PathOf("in.wav"));
+            var graph = FileGraph(_engine.PathOf("in.wav"), "timed.wav", false, timedLoopFrames: 3);
+            var status = (IGraphStatus)graph;
+            var runs = 0;
+            status.GraphLoopEvents += (s, e) => { if (e.LoopComplete) runs++; };
+
+            await graph.StartAsync();
+            Assert.True(await SessionScope.Eventually(() => runs == 1));
+            status.SetSnapshotFrameCount(10);
+            await graph.StopAsync();
+            await graph.StartAsync();
+
+            Assert.True(await SessionScope.Eventually(() => runs == 2));
+            await graph.StopAsync();
+            ((IDisposable)graph).Dispose();
         }
 
         [Fact]
