@@ -69,6 +69,7 @@ namespace EVTEVO.UniViewer.Core.SessionLoaders
 			return mediaFiles
 				.Where(mf => string.Equals(mf.Extension, fileExtension, StringComparison.OrdinalIgnoreCase))
 				.Select(x => CreateEvtevoMedia(x, fileExtension, sessionMediaEntities))
+				.Where(m => m != null)
 				.OrderBy(m => m.StartTime)
 				.ToArray();
 		}
@@ -83,6 +84,9 @@ namespace EVTEVO.UniViewer.Core.SessionLoaders
 		private static IEvtevoMedia CreateEvtevoMedia(FileSystemInfo media, string fileExtension, IList<SessionMediaItem> sessionMediaEntities)
 		{
 			var mediaItem = SelectMediaItem(media, fileExtension, sessionMediaEntities);
+			// A file that matches no media item of the session is not part of it.
+			if (mediaItem == null)
+				return null;
 			return new UniMedia(media.FullName, mediaItem.StartTime,
 				mediaItem.Duration > 0 ? mediaItem.StartTime.AddSeconds((double)mediaItem.Duration) : mediaItem.StartTime);
 		}

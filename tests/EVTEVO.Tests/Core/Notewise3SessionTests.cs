@@ -58,6 +58,8 @@ namespace EVTEVO.Tests.Core
         {
             using (var folder = new TempFolder())
             {
+                // A stray file with the media's extension belongs to no media item and is left out.
+                folder.File("media/stray.mp4", "not in the log");
                 var session = await SaveAndLoad(folder, "media/interview.mp4");
 
                 Assert.True(session.HasVideo);
