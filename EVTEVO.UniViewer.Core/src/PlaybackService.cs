@@ -88,9 +88,6 @@ namespace EVTEVO.UniViewer.Core
             // The old player is disposed before the new one is made, so there is no player while
             // loading, and a load that throws leaves it null.
             DisposePlayer();
-            // Reapplies the saved speaker choice; with the player just cleared this only keeps the
-            // stored value.
-            SetSpeaker(_speakerOutput);
             switch (CurrentSessionType)
             {
                 case SessionType.Folder:
@@ -109,6 +106,8 @@ namespace EVTEVO.UniViewer.Core
                     break;
             }
 
+            // Reapplies the saved speaker choice to the new player.
+            SetSpeaker(_speakerOutput);
             // Runs for every type, so an unmatched session type reaches here with a null player
             // and the cast throws.
             SetupPlayerEvents();
