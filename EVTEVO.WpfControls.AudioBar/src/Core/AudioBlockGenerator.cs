@@ -50,21 +50,24 @@ namespace EVTEVO.WpfControls.AudioBar.Core
 
         /// <summary>
         /// Returns blocks reported since the last call and empties the buffer, so each block is
-        /// handed out once.
+        /// handed out once. Holds the recorder lock, under which new blocks are added.
         /// </summary>
         public IEnumerable<IEvtevoAudioBlock> GetAudioBlocks(DateTime startTime)
         {
-            var audioBlocks = _audioBlocks.Select(block => new EvtevoAudioBlock
+            lock (_recorderLock)
             {
-                AudioBlockID = block.AudioBlockID,
-                ChannelIndex = block.ChannelIndex,
-                StartPosition = GetFrame(block.StartTimeUtc),
-                EndPosition = GetFrame(block.EndTimeUtc)
-            }).ToList();
+                var audioBlocks = _audioBlocks.Select(block => new EvtevoAudioBlock
+                {
+                    AudioBlockID = block.AudioBlockID,
+                    ChannelIndex = block.ChannelIndex,
+                    StartPosition = GetFrame(block.StartTimeUtc),
+                    EndPosition = GetFrame(block.EndTimeUtc)
+                }).ToList();
 
-            _audioBlocks.Clear();
+                _audioBlocks.Clear();
 
-            return audioBlocks;
+                return audioBlocks;
+            }
 
             int GetFrame(DateTime blockTime)
             {
@@ -125,15 +128,19 @@ namespace EVTEVO.WpfControls.AudioBar.Core
                 switch (status)
                 {
                     case SysRecordStatus.Recording:
-                        // A segment line is only added on a transition into Recording, not on
-                        // repeated Recording notifications.
+                        // A segment line is only added, and the segment start only reset, on a
+                        // transition into Recording, not on repeated Recording notifications.
                         if (_lastStatus != SysRecordStatus.Recording && IsResumeLineDrawn)
                         {
                             AddSegment();
                         }
 
+                        if (_lastStatus != SysRecordStatus.Recording)
+                        {
+                            _segmentStartTimeUtc = DateTime.UtcNow;
+                        }
+
                         _lastStatus = SysRecordStatus.Recording;
-                        _segmentStartTimeUtc = DateTime.UtcNow;
                         _ignoreLevels = false;
 
                         break;
