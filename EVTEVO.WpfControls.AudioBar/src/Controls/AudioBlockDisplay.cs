@@ -95,6 +95,10 @@ namespace EVTEVO.WpfControls.AudioBar.Controls
             };
             _refreshTimer.Tick += RefreshTimerTick;
             _refreshTimer.Start();
+            // The running timer is held by the dispatcher, so it is stopped while the control is
+            // out of the visual tree and started again when the control is loaded.
+            Loaded += (s, e) => _refreshTimer.Start();
+            Unloaded += (s, e) => _refreshTimer.Stop();
         }
 
         #region Properties
@@ -849,10 +853,9 @@ namespace EVTEVO.WpfControls.AudioBar.Controls
             if ((DisplayMode == AudioBlockDisplayMode.Playback || DisplayMode == AudioBlockDisplayMode.Record) && e.OriginalSource is AudioBlockElement originalSourceBlock)
             {
                 var frame = originalSourceBlock.AudioBlockVisual.StartPosition;
-                // Removes the display gap offset, so the reported time is the block's real start
-                // in seconds.
-                var offset = frame - GetBlockFrameOffset(frame);
-                PlaybackSkipTriggered?.Invoke(offset / _settings.FramesPerSecond);
+                // The block keeps its real start frame; the display gap offset is only added when it
+                // is drawn, so the reported time is that frame in seconds.
+                PlaybackSkipTriggered?.Invoke((double)frame / _settings.FramesPerSecond);
             }
             else if (DisplayMode == AudioBlockDisplayMode.Overview || DisplayMode == AudioBlockDisplayMode.Playback)
             {
