@@ -29,8 +29,9 @@ namespace EVTEVO.UniViewer.UI.Converters
             if (enumString == null)
                 return DependencyProperty.UnsetValue;
 
-            // Back: always the member named by the parameter, whatever value arrives.
-            return Enum.Parse(targetType, enumString);
+            // Back: the member named by the parameter when checked; an unchecked button leaves
+            // the property alone.
+            return true.Equals(value) ? Enum.Parse(targetType, enumString) : Binding.DoNothing;
         }
     }
 }
