@@ -302,14 +302,14 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
         public void Handle(PreferencesSaved message)
         {
+            // Settings are re-read for every session type because the copy taken in the
+            // constructor is stale after a save, and a JVL session opened later filters with it.
+            _userSettings = _configProvider.GetConfig();
             // Only JVL views are filtered, so Notewise notes are left untouched when preferences
             // change.
             if (_state.Session.SessionType == SessionType.JVL)
             {
                 SessionNotes?.Clear();
-                // Settings are re-read here because the copy taken in the constructor is stale
-                // after a save.
-                _userSettings = _configProvider.GetConfig();
                 FilterSessionEvents();
 
                 NotifyOfPropertyChange(() => SessionNotes);
