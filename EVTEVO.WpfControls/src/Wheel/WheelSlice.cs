@@ -19,11 +19,13 @@ namespace EVTEVO.WpfControls.Wheel
 
         static WheelSlice()
         {
-            CenterProperty = DependencyProperty.Register("Center", typeof(Point), typeof(WheelSlice));
-            InnerRadiusProperty = DependencyProperty.Register("InnerRadius", typeof(double), typeof(WheelSlice), new PropertyMetadata(0.0));
-            OuterRadiusProperty = DependencyProperty.Register("OuterRadius", typeof(double), typeof(WheelSlice), new PropertyMetadata(1.0));
-            StartAngleProperty = DependencyProperty.Register("StartAngle", typeof(double), typeof(WheelSlice), new PropertyMetadata(0.0));
-            EndAngleProperty = DependencyProperty.Register("EndAngle", typeof(double), typeof(WheelSlice), new PropertyMetadata(90.0));
+            // Each change rebuilds the geometry, so the slice is measured and drawn again.
+            const FrameworkPropertyMetadataOptions affectsGeometry = FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsRender;
+            CenterProperty = DependencyProperty.Register("Center", typeof(Point), typeof(WheelSlice), new FrameworkPropertyMetadata(default(Point), affectsGeometry));
+            InnerRadiusProperty = DependencyProperty.Register("InnerRadius", typeof(double), typeof(WheelSlice), new FrameworkPropertyMetadata(0.0, affectsGeometry));
+            OuterRadiusProperty = DependencyProperty.Register("OuterRadius", typeof(double), typeof(WheelSlice), new FrameworkPropertyMetadata(1.0, affectsGeometry));
+            StartAngleProperty = DependencyProperty.Register("StartAngle", typeof(double), typeof(WheelSlice), new FrameworkPropertyMetadata(0.0, affectsGeometry));
+            EndAngleProperty = DependencyProperty.Register("EndAngle", typeof(double), typeof(WheelSlice), new FrameworkPropertyMetadata(90.0, affectsGeometry));
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(WheelSlice), new FrameworkPropertyMetadata(typeof(WheelSlice)));
         }
 
