@@ -159,7 +159,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
                 // The extension is stripped so the media call gets the target path without it.
                 await _playbackService.MarkInMarkOutMedia(
-                    singleFilePath.Replace(fileExtension, string.Empty), _state.MarkInMarker, _state.MarkOutMarker);
+                    singleFilePath.Substring(0, singleFilePath.Length - fileExtension.Length), _state.MarkInMarker, _state.MarkOutMarker);
 
                 _dialogManager.ShowMessageBox("Saved Successfully!", options: MessageBoxOptions.Ok);
             }
@@ -184,7 +184,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
         private async Task PerformMarkInMarkOut(string filePath, SaveLogType logPreference)
         {
             var fileInfo = new FileInfo(filePath);
-            var fileName = fileInfo.Name.Replace(fileInfo.Extension, string.Empty);
+            var fileName = Path.GetFileNameWithoutExtension(fileInfo.Name);
             var directory = fileInfo.Directory.FullName;
             var mediaDirPath = directory + "/" + fileName;
 
