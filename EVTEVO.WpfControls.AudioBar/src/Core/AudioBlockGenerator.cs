@@ -130,13 +130,13 @@ namespace EVTEVO.WpfControls.AudioBar.Core
                     case SysRecordStatus.Recording:
                         // A segment line is only added, and the segment start only reset, on a
                         // transition into Recording, not on repeated Recording notifications.
-                        if (_lastStatus != SysRecordStatus.Recording && IsResumeLineDrawn)
-                        {
-                            AddSegment();
-                        }
-
                         if (_lastStatus != SysRecordStatus.Recording)
                         {
+                            if (IsResumeLineDrawn)
+                            {
+                                AddSegment();
+                            }
+
                             _segmentStartTimeUtc = DateTime.UtcNow;
                         }
 
