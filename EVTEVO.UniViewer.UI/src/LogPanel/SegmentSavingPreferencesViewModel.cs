@@ -150,8 +150,6 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
         public async Task SaveSingleFile(string singleFilePath)
         {
-            string fileExtension = new FileInfo(singleFilePath).Extension;
-
             try
             {
                 Mouse.OverrideCursor = Cursors.Wait;
@@ -159,7 +157,7 @@ namespace EVTEVO.UniViewer.UI.LogPanel
 
                 // The extension is stripped so the media call gets the target path without it.
                 await _playbackService.MarkInMarkOutMedia(
-                    singleFilePath.Substring(0, singleFilePath.Length - fileExtension.Length), _state.MarkInMarker, _state.MarkOutMarker);
+                    Path.ChangeExtension(singleFilePath, null), _state.MarkInMarker, _state.MarkOutMarker);
 
                 _dialogManager.ShowMessageBox("Saved Successfully!", options: MessageBoxOptions.Ok);
             }
